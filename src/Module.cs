@@ -42,5 +42,13 @@ namespace Garnetra.SmartClient.Business.Navigation
 
         }
         static ISimulationSettingsManager currentSimulationSettings;
+
+        /// <summary>
+        /// The help file that the host program installs beside its executable.
+        /// </summary>
+        public static string HelpFile
+        {
+            get { return System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Help.chm"); }
+        }
     }
 }
