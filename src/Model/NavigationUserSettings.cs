@@ -151,7 +151,9 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
         private void SimulationParameterUserSettings_SettingsLoaded(object sender, SettingsLoadedEventArgs e)
         {
             // A missing recent-database list counts as a fresh settings file, so values are
-            // upgraded from the previous settings version.
+            // upgraded from the previous settings version, once: under Mono the reset below
+            // reloads the settings and would raise this event again without end.
+            SettingsLoaded -= SimulationParameterUserSettings_SettingsLoaded;
             if (this["RecentlyOpenedDatabases"] == null)
             {
                 Upgrade();

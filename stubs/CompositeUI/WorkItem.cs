@@ -1,6 +1,5 @@
 // Working replacement of CAB's work item, its collections and the object builder behind them.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -49,7 +48,6 @@ namespace Microsoft.Practices.CompositeUI
         public NamedCollection<Command> Commands { get { return RootWorkItem.commands; } }
         public NamedCollection<EventTopic> EventTopics { get { return RootWorkItem.topics; } }
 
-        /// <summary>Wires an existing object: injections, event subscriptions and command handlers.</summary>
         public object BuildUp(object item)
         {
             Inject(item);
@@ -169,7 +167,6 @@ namespace Microsoft.Practices.CompositeUI
         }
 
         internal IEnumerable<object> Values { get { return items.Values.ToList(); } }
-        public int Count { get { return items.Count; } }
         public object this[string id] { get { return Get(id); } }
 
         public T AddNew<T>()
@@ -189,7 +186,6 @@ namespace Microsoft.Practices.CompositeUI
             return item;
         }
 
-        /// <summary>Adds the item under the id and wires it up (injections, subscriptions, commands).</summary>
         public void Add(object item, string id)
         {
             if (items.ContainsKey(id))
@@ -225,33 +221,20 @@ namespace Microsoft.Practices.CompositeUI
         }
     }
 
-    public class WorkItemCollection : IEnumerable<WorkItem>
+    public class WorkItemCollection
     {
         readonly WorkItem owner;
-        readonly List<WorkItem> children = new List<WorkItem>();
 
         internal WorkItemCollection(WorkItem owner)
         {
             this.owner = owner;
         }
 
-        /// <summary>Creates a child work item, builds it in the context of itself and adds it.</summary>
         public T AddNew<T>() where T : WorkItem
         {
             var child = (T)Activator.CreateInstance(typeof(T), true);
-            children.Add(child);
             child.SetParent(owner);
             return child;
-        }
-
-        public IEnumerator<WorkItem> GetEnumerator()
-        {
-            return children.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 

@@ -29,7 +29,8 @@ namespace Shell
         {
             TheDataBaseToOpenFromStart = database;
             IsMdiContainer = true;
-            WindowState = FormWindowState.Maximized;
+            StartPosition = FormStartPosition.Manual;
+            Bounds = Screen.PrimaryScreen.WorkingArea;
             var ribbon = new RibbonControl();
             Controls.Add(ribbon);
             root.Items.Add(ribbon, "MainRibbonControl");

@@ -1,4 +1,4 @@
-namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoView
+namespace Garnetra.SmartClient.Business.Navigation.CalculationFluidInfoView
 {
     partial class CalculationFluidInfoView
     {
@@ -10,6 +10,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
         #region Controls
 
         private System.Windows.Forms.FlowLayoutPanel InfoFlowPanel;
+        private System.Windows.Forms.FlowLayoutPanel ButtonsFlowPanel;
         private System.Windows.Forms.ToolTip ErrorToolTip;
         private System.Windows.Forms.Label FluidLabel;
         private System.Windows.Forms.Label PositionLabel;
@@ -59,6 +60,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
         {
             this.components = new System.ComponentModel.Container();
             this.InfoFlowPanel = new System.Windows.Forms.FlowLayoutPanel();
+            this.ButtonsFlowPanel = new System.Windows.Forms.FlowLayoutPanel();
             this.ErrorToolTip = new System.Windows.Forms.ToolTip(this.components);
             this.FluidLabel = new System.Windows.Forms.Label();
             this.PositionLabel = new System.Windows.Forms.Label();
@@ -76,6 +78,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
             this.MakePermanentButton = new DevExpress.XtraEditors.SimpleButton();
             this.FluidExplorerButton = new DevExpress.XtraEditors.SimpleButton();
             this.InfoFlowPanel.SuspendLayout();
+            this.ButtonsFlowPanel.SuspendLayout();
             this.SuspendLayout();
             // 
             // InfoFlowPanel
@@ -90,67 +93,68 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
             this.EOSLabel,
             this.EOSErrorLabel,
             this.PolarCompModelLabel,
-            this.PolarCompModelErrorLabel,
+            this.PolarCompModelErrorLabel});
+            this.InfoFlowPanel.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.InfoFlowPanel.Name = "InfoFlowPanel";
+            this.InfoFlowPanel.Size = new System.Drawing.Size(1100, 30);
+            this.InfoFlowPanel.TabIndex = 0;
+            this.InfoFlowPanel.WrapContents = false;
+            // 
+            // ButtonsFlowPanel
+            // 
+            this.ButtonsFlowPanel.AutoSize = true;
+            this.ButtonsFlowPanel.Controls.AddRange(new System.Windows.Forms.Control[] {
             this.ViewButton,
             this.EditButton,
             this.SaveButton,
             this.MakePermanentButton,
             this.FluidExplorerButton});
-            this.InfoFlowPanel.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.InfoFlowPanel.Location = new System.Drawing.Point(0, 0);
-            this.InfoFlowPanel.Name = "InfoFlowPanel";
-            this.InfoFlowPanel.Size = new System.Drawing.Size(1100, 30);
-            this.InfoFlowPanel.TabIndex = 0;
-            this.InfoFlowPanel.WrapContents = false;
+            this.ButtonsFlowPanel.Dock = System.Windows.Forms.DockStyle.Right;
+            this.ButtonsFlowPanel.Name = "ButtonsFlowPanel";
+            this.ButtonsFlowPanel.TabIndex = 1;
+            this.ButtonsFlowPanel.WrapContents = false;
             // 
             // FluidLabel
             // 
             this.FluidLabel.AutoSize = true;
             this.FluidLabel.Margin = new System.Windows.Forms.Padding(3, 8, 9, 0);
             this.FluidLabel.Name = "FluidLabel";
-            this.FluidLabel.Text = "Fluid:";
             // 
             // PositionLabel
             // 
             this.PositionLabel.AutoSize = true;
             this.PositionLabel.Margin = new System.Windows.Forms.Padding(3, 8, 9, 0);
             this.PositionLabel.Name = "PositionLabel";
-            this.PositionLabel.Text = "No.:";
             // 
             // ComponentsLabel
             // 
             this.ComponentsLabel.AutoSize = true;
             this.ComponentsLabel.Margin = new System.Windows.Forms.Padding(3, 8, 9, 0);
             this.ComponentsLabel.Name = "ComponentsLabel";
-            this.ComponentsLabel.Text = "Components:";
             // 
             // SavedLabel
             // 
             this.SavedLabel.AutoSize = true;
             this.SavedLabel.Margin = new System.Windows.Forms.Padding(3, 8, 9, 0);
             this.SavedLabel.Name = "SavedLabel";
-            this.SavedLabel.Text = "Saved:";
             // 
             // PVTTunedLabel
             // 
             this.PVTTunedLabel.AutoSize = true;
             this.PVTTunedLabel.Margin = new System.Windows.Forms.Padding(3, 8, 9, 0);
             this.PVTTunedLabel.Name = "PVTTunedLabel";
-            this.PVTTunedLabel.Text = "PVT tuned:";
             // 
             // ViscTunedLabel
             // 
             this.ViscTunedLabel.AutoSize = true;
             this.ViscTunedLabel.Margin = new System.Windows.Forms.Padding(3, 8, 9, 0);
             this.ViscTunedLabel.Name = "ViscTunedLabel";
-            this.ViscTunedLabel.Text = "Visc. tuned:";
             // 
             // EOSLabel
             // 
             this.EOSLabel.AutoSize = true;
             this.EOSLabel.Margin = new System.Windows.Forms.Padding(3, 8, 9, 0);
             this.EOSLabel.Name = "EOSLabel";
-            this.EOSLabel.Text = "EoS:";
             // 
             // EOSErrorLabel
             // 
@@ -158,14 +162,12 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
             this.EOSErrorLabel.ForeColor = System.Drawing.Color.Red;
             this.EOSErrorLabel.Margin = new System.Windows.Forms.Padding(0, 8, 9, 0);
             this.EOSErrorLabel.Name = "EOSErrorLabel";
-            this.EOSErrorLabel.Text = "";
             // 
             // PolarCompModelLabel
             // 
             this.PolarCompModelLabel.AutoSize = true;
             this.PolarCompModelLabel.Margin = new System.Windows.Forms.Padding(3, 8, 9, 0);
             this.PolarCompModelLabel.Name = "PolarCompModelLabel";
-            this.PolarCompModelLabel.Text = "Polar model:";
             // 
             // PolarCompModelErrorLabel
             // 
@@ -173,56 +175,50 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
             this.PolarCompModelErrorLabel.ForeColor = System.Drawing.Color.Red;
             this.PolarCompModelErrorLabel.Margin = new System.Windows.Forms.Padding(0, 8, 9, 0);
             this.PolarCompModelErrorLabel.Name = "PolarCompModelErrorLabel";
-            this.PolarCompModelErrorLabel.Text = "";
             // 
             // ViewButton
             // 
-            this.ViewButton.Enabled = false;
             this.ViewButton.Name = "ViewButton";
             this.ViewButton.Size = new System.Drawing.Size(100, 23);
             this.ViewButton.TabIndex = 10;
             this.ViewButton.Text = "&View";
-            this.ViewButton.ToolTip = "Opens the calculation fluid read-only.";
+            this.ViewButton.ToolTip = "View the calculation fluid.";
             this.ViewButton.Click += new System.EventHandler(this.ViewButton_Click);
             // 
             // EditButton
             // 
-            this.EditButton.Enabled = false;
             this.EditButton.Name = "EditButton";
             this.EditButton.Size = new System.Drawing.Size(100, 23);
             this.EditButton.TabIndex = 11;
             this.EditButton.Text = "&Edit";
-            this.EditButton.ToolTip = "Opens the calculation fluid for editing.";
+            this.EditButton.ToolTip = "Edit the calculation fluid.";
             this.EditButton.Click += new System.EventHandler(this.EditButton_Click);
             // 
             // SaveButton
             // 
-            this.SaveButton.Enabled = false;
             this.SaveButton.Name = "SaveButton";
             this.SaveButton.Size = new System.Drawing.Size(100, 23);
             this.SaveButton.TabIndex = 12;
             this.SaveButton.Text = "&Save";
-            this.SaveButton.ToolTip = "Adds the unsaved calculation fluid to the database.";
+            this.SaveButton.ToolTip = "Save the calculation fluid in the database.";
             this.SaveButton.Click += new System.EventHandler(this.SaveButton_Click);
             // 
             // MakePermanentButton
             // 
-            this.MakePermanentButton.Enabled = false;
             this.MakePermanentButton.Name = "MakePermanentButton";
             this.MakePermanentButton.Size = new System.Drawing.Size(100, 23);
             this.MakePermanentButton.TabIndex = 13;
             this.MakePermanentButton.Text = "Make &Permanent";
-            this.MakePermanentButton.ToolTip = "Makes the temporary calculation fluid a permanent fluid of the database.";
+            this.MakePermanentButton.ToolTip = "Make the temporary fluid permanent.";
             this.MakePermanentButton.Click += new System.EventHandler(this.MakePermanentButton_Click);
             // 
             // FluidExplorerButton
             // 
-            this.FluidExplorerButton.Enabled = true;
             this.FluidExplorerButton.Name = "FluidExplorerButton";
             this.FluidExplorerButton.Size = new System.Drawing.Size(100, 23);
             this.FluidExplorerButton.TabIndex = 14;
             this.FluidExplorerButton.Text = "Fluid E&xplorer";
-            this.FluidExplorerButton.ToolTip = "Shows the fluid explorer (Ctrl+D).";
+            this.FluidExplorerButton.ToolTip = "Show the fluid explorer (Ctrl+D).";
             this.FluidExplorerButton.Click += new System.EventHandler(this.FluidExplorerButton_Click);
             // 
             // CalculationFluidInfoView
@@ -230,10 +226,13 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
             this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.Controls.Add(this.InfoFlowPanel);
+            this.Controls.Add(this.ButtonsFlowPanel);
             this.Name = "CalculationFluidInfoView";
             this.Size = new System.Drawing.Size(1100, 30);
             this.InfoFlowPanel.ResumeLayout(false);
             this.InfoFlowPanel.PerformLayout();
+            this.ButtonsFlowPanel.ResumeLayout(false);
+            this.ButtonsFlowPanel.PerformLayout();
             this.ResumeLayout(false);
 
         }

@@ -1,10 +1,11 @@
 using System;
 using System.Windows.Forms;
+using Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoView;
 using DevExpress.XtraEditors;
 using Microsoft.Practices.CompositeUI.SmartParts;
 using Microsoft.Practices.ObjectBuilder;
 
-namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoView
+namespace Garnetra.SmartClient.Business.Navigation.CalculationFluidInfoView
 {
     /// <summary>
     /// Bar showing the fluid used for calculations, with its EoS and polar model errors and
@@ -48,9 +49,6 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
             _calculationFluidInfo = calculationFluidInfo;
         }
 
-        /// <summary>
-        /// Does nothing until the presenter has handed over the info object.
-        /// </summary>
         public void UpdateView()
         {
             if (_calculationFluidInfo == null)
@@ -81,9 +79,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
             label.Visible = visible && !string.IsNullOrEmpty(value);
         }
 
-        /// <summary>
-        /// The first line of the error shows beside the value; the whole text is its tooltip.
-        /// </summary>
+        // The first line of the error shows beside the value, the whole text as its tooltip.
         private void ShowError(Label errorLabel, string propertyName)
         {
             string error = _calculationFluidInfo.GetPropertyError(propertyName).ErrorText ?? string.Empty;

@@ -11,9 +11,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.MDIChildsExplorer
     /// </summary>
     public partial class MDIChildsExplorer : Form
     {
-        /// <summary>
-        /// The Form or UserControlInfo behind each list entry, in list order.
-        /// </summary>
+        // The Form or UserControlInfo behind each list entry.
         private readonly List<object> _targets = new List<object>();
 
         public MDIChildsExplorer()
@@ -41,10 +39,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.MDIChildsExplorer
             }
         }
 
-        /// <summary>
-        /// Enter chooses, Escape closes, Tab and Shift+Tab (with or without Ctrl) step through the
-        /// list.
-        /// </summary>
+        // Enter chooses, Escape closes, (Ctrl+)Tab and (Ctrl+)Shift+Tab step through the list.
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             Keys key = keyData & ~Keys.Control;
@@ -83,18 +78,15 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.MDIChildsExplorer
             if (index < 0)
                 return;
 
-            // Brought forward once the dialog is gone and its owner is enabled again, or the owner
-            // would take the activation back.
+            // Only once the dialog has gone, or its owner would take the activation back.
             object target = _targets[index];
-            Control invoker = Owner ?? (Control)(target as Form) ?? ((UserControlInfo)target).UserControl;
-            if (invoker.IsHandleCreated)
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
             {
-                invoker.BeginInvoke(new MethodInvoker(() => BringForward(target)));
-            }
-            else
-            {
+                timer.Dispose();
                 BringForward(target);
-            }
+            };
+            timer.Start();
         }
 
         private static void BringForward(object target)

@@ -123,7 +123,6 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.OutputExplorer
             this.OutputTreeList.BeforeDragNode += new DevExpress.XtraTreeList.BeforeDragNodeEventHandler(this.OutputTreeList_BeforeDragNode);
             this.OutputTreeList.DragDrop += new System.Windows.Forms.DragEventHandler(this.OutputTreeList_DragDrop);
             this.OutputTreeList.DragOver += new System.Windows.Forms.DragEventHandler(this.OutputTreeList_DragOver);
-            this.OutputTreeList.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OutputTreeList_KeyDown);
             this.OutputTreeList.MouseClick += new System.Windows.Forms.MouseEventHandler(this.OutputTreeList_MouseClick);
             this.OutputTreeList.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OutputTreeList_MouseDown);
             // 

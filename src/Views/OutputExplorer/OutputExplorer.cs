@@ -98,10 +98,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.OutputExplorer
             RedrawTree();
         }
 
-        /// <summary>
-        /// The presenter lists parents before their children, so a node's parent is always
-        /// appended first.
-        /// </summary>
+        // The presenter lists parents before their children, so a parent is always appended first.
         public void RedrawTree(Guid focusGuid = default(Guid))
         {
             var treeNodes = new Dictionary<IOutputNode, TreeListNode>();
@@ -224,20 +221,6 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.OutputExplorer
             OutputTreeList.Selection.Clear();
             hitInfo.Node.Selected = true;
             OutputTreeList.SetFocusedNode(hitInfo.Node);
-        }
-
-        private void OutputTreeList_KeyDown(object sender, KeyEventArgs e)
-        {
-            if (e.KeyCode == Keys.Enter && OutputTreeList.FocusedNode != null)
-            {
-                ShowNodeOutput(OutputTreeList.FocusedNode);
-                e.Handled = true;
-            }
-            else if (e.KeyCode == Keys.Delete)
-            {
-                DeleteMenuItem_Click(sender, e);
-                e.Handled = true;
-            }
         }
 
         private void ContextMenu_Opening(object sender, System.ComponentModel.CancelEventArgs e)

@@ -51,7 +51,6 @@ namespace Garnetra.SmartClient.Infrastructure.Framework
                 workspace.Close(View);
         }
 
-        /// <summary>Takes the presenter out of its work item, which ends its subscriptions.</summary>
         public void Dispose()
         {
             if (WorkItem != null)
@@ -152,9 +151,7 @@ namespace Garnetra.SmartClient.Infrastructure.Framework
                     { MessageBoxButtons.OK, new[] { DialogResult.OK } },
                     { MessageBoxButtons.OKCancel, new[] { DialogResult.OK, DialogResult.Cancel } },
                     { MessageBoxButtons.YesNo, new[] { DialogResult.Yes, DialogResult.No } },
-                    { MessageBoxButtons.YesNoCancel, new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel } },
-                    { MessageBoxButtons.RetryCancel, new[] { DialogResult.Retry, DialogResult.Cancel } },
-                    { MessageBoxButtons.AbortRetryIgnore, new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore } }
+                    { MessageBoxButtons.YesNoCancel, new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel } }
                 }[buttons];
                 var width = Math.Max(56 + label.PreferredSize.Width, 90 * results.Length) + 24;
                 var index = Math.Min((int)defaultButton >> 8, results.Length - 1);
@@ -186,7 +183,6 @@ namespace Garnetra.SmartClient.Infrastructure.Framework
             shortcuts[keys] = action;
         }
 
-        /// <summary>Runs the action registered for the keys; false when none is.</summary>
         public bool HandleShortcut(Keys keys)
         {
             Action action;

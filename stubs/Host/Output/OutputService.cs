@@ -152,10 +152,12 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
             }
 
             items.AddRange(added);
+            // A plot summary of one plot is shown as that plot, so the window id is the plot node's id.
             var shown = added.FirstOrDefault(i => i.Id != simulation);
             if (shown != null)
             {
-                Show(shown.Id, shown.Id, true);
+                var plots = shown.Descriptor as PlotDescriptor;
+                Show(shown.Id, plots != null && plots.Plots.Length == 1 ? plots.Plots[0].Id : shown.Id, true);
             }
         }
 
@@ -230,7 +232,7 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
             var target = FindPlot(targetCacheGuid, targetPlotId);
             if (source == null || target == null)
             {
-                return new MergePlotsResult(false, "The plot no longer exists.");
+                return new MergePlotsResult(false, "Only existing plots can be merged.");
             }
 
             if (source == target)
@@ -249,7 +251,7 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
                 view.Refresh();
             }
 
-            Show(targetCacheGuid, targetCacheGuid, true);
+            Show(targetCacheGuid, targetPlotId, true);
             return new MergePlotsResult(true, string.Format("'{0}' was merged into '{1}'.", source.NodeTitle, target.NodeTitle));
         }
 

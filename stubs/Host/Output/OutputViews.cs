@@ -55,7 +55,9 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
             View1Id = id1;
             View2Id = id2;
             Size = new Size(800, 400);
-            var split = new SplitContainer { Dock = DockStyle.Fill, Orientation = showVertically ? Orientation.Vertical : Orientation.Horizontal };
+            var split = new SplitContainer { Size = Size, Orientation = showVertically ? Orientation.Vertical : Orientation.Horizontal };
+            split.SplitterDistance = (showVertically ? Width : Height) / 2;
+            split.Dock = DockStyle.Fill;
             content1.Dock = DockStyle.Fill;
             content2.Dock = DockStyle.Fill;
             split.Panel1.Controls.Add(content1);

@@ -20,14 +20,11 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
     {
         const string GuidField = "GuidColumn";
         static readonly string[] TypeNames = { "Database", "Common EoS", "Characterized", "Plus", "No-plus" };
+        const string TypeLetters = "DGCPN";
         static readonly Color[] TypeColors = { Color.DimGray, Color.MediumPurple, Color.SeaGreen, Color.RoyalBlue, Color.DarkOrange };
         static readonly Guid[] TypeImageKeys = TypeNames.Select(n => Guid.NewGuid()).ToArray();
         readonly TreeListColumn nameColumn, descriptionColumn;
         bool fitColumns;
-
-        public FluidExplorerControl() : this(null)
-        {
-        }
 
         public FluidExplorerControl(IContainer container)
         {
@@ -64,20 +61,22 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
         // Rebuilds the tree from Project, keeping expanded and selected nodes; gives the project's fluids.
         public List<IFluidNode> UpdateView()
         {
-            var old = GetNodeList();
             var oldRoot = Nodes.FirstNode;
-            var expanded = new HashSet<Guid>(old.Where(n => n.Expanded).Select(GetNodeGUID));
+            var expanded = new HashSet<Guid>(GetNodeList().Where(n => n.Expanded).Select(GetNodeGUID));
             var selected = new HashSet<Guid>(Selection.Select(GetNodeGUID));
             var focused = GetNodeGUID(FocusedNode);
             if (oldRoot == null || GetNodeGUID(oldRoot) != ProjectGuid)
                 expanded = new HashSet<Guid> { ProjectGuid };
 
+            if (Project == null)
+            {
+                ClearNodes();
+                return null;
+            }
             BeginUpdate();
             try
             {
                 ClearNodes();
-                if (Project == null)
-                    return null;
                 var file = Project.DatabaseFileInfo;
                 var root = AppendNode(new object[] { Project.Name, file == null ? "" : file.FullName, ProjectGuid }, null, Project);
                 root.ImageIndex = root.SelectImageIndex = TypeImage(0);
@@ -139,7 +138,7 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
                 using (var font = new Font(FontFamily.GenericSansSerif, 7f, FontStyle.Bold))
                 {
                     g.FillEllipse(brush, 1, 1, 14, 14);
-                    TextRenderer.DrawText(g, TypeNames[type].Substring(0, 1), font, new Rectangle(0, 0, 16, 16), Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    TextRenderer.DrawText(g, TypeLetters.Substring(type, 1), font, new Rectangle(0, 0, 16, 16), Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                 }
                 return WorkspaceImageList.GetImageIndex(TypeImageKeys[type], image);
             }
@@ -249,6 +248,9 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
             var box = new NameEditBox { Bounds = bounds, Text = group.Name, Font = Font };
             box.Finished = commit =>
             {
+                // Focus goes back to the tree before the box goes, so it never leaves the control.
+                if (box.Focused)
+                    Focus();
                 Controls.Remove(box);
                 BeginInvoke(new Action(box.Dispose));
                 var name = box.Text.Trim();
@@ -257,7 +259,6 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
                     node.SetValue(0, name);
                     Project.FluidCache.RenameGroup(group, name);
                 }
-                Focus();
             };
             Controls.Add(box);
             box.Focus();
@@ -321,7 +322,7 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.Forms
     // OK/Cancel dialog for picking fluids of a project; the project row stands for all its fluids.
     public class FluidTreeSelectionForm : Form
     {
-        readonly FluidExplorerControl tree = new FluidExplorerControl { Dock = DockStyle.Fill };
+        readonly FluidExplorerControl tree = new FluidExplorerControl(null) { Dock = DockStyle.Fill };
 
         public FluidTreeSelectionForm(IProject project)
         {

@@ -163,6 +163,7 @@ namespace Garnetra.SmartClient.Foundational.UI.Forms
                 ReadOnly = true,
                 ScrollBars = ScrollBars.Both,
                 Dock = DockStyle.Fill,
+                BackColor = SystemColors.Window,
                 Text = (text ?? string.Empty).Replace("\r\n", "\n").Replace("\n", Environment.NewLine)
             };
             var ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
@@ -170,6 +171,7 @@ namespace Garnetra.SmartClient.Foundational.UI.Forms
             Controls.Add(ok);
             AcceptButton = ok;
             CancelButton = ok;
+            ActiveControl = ok;
         }
     }
 }
