@@ -16,10 +16,6 @@ namespace DevExpress.Utils
     public enum ToolTipIconType
     {
         None,
-        Application,
-        Information,
-        Warning,
-        Error,
         WindLogo
     }
 
@@ -187,7 +183,7 @@ namespace DevExpress.XtraSplashScreen
             var thread = new System.Threading.Thread(() =>
             {
                 _label = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter, Text = "Loading..." };
-                var form = new Form
+                var form = new WaitForm
                 {
                     FormBorderStyle = FormBorderStyle.FixedSingle,
                     ControlBox = false,
@@ -207,6 +203,14 @@ namespace DevExpress.XtraSplashScreen
             thread.IsBackground = true;
             thread.Start();
             ready.WaitOne(3000);
+        }
+
+        class WaitForm : Form
+        {
+            protected override bool ShowWithoutActivation
+            {
+                get { return true; }
+            }
         }
 
         public void SetWaitFormDescription(string description)

@@ -9,7 +9,6 @@ using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraEditors.Repository;
 using Garnetra.SmartClient.Business.Navigation;
 using Garnetra.SmartClient.Foundational.Output.Interface.Services;
-using Garnetra.SmartClient.Foundational.Simulations.Interface.Model;
 using Garnetra.SmartClient.Foundational.Simulations.Interface.Model.Settings;
 using Garnetra.SmartClient.Foundational.WorkArea.Interface.Services;
 using Garnetra.SmartClient.Infrastructure.Framework;

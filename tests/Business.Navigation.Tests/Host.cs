@@ -77,16 +77,18 @@ namespace Business.Navigation.Tests
         static Ui()
         {
             var ready = new ManualResetEvent(false);
+            Control m = null;
             var thread = new Thread(() =>
             {
-                marshal = new Control();
-                marshal.CreateControl();
+                m = new Control();
+                m.CreateControl();
                 ready.Set();
                 Application.Run();
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.WaitOne();
+            marshal = m;
         }
 
         public static void Run(Action action)

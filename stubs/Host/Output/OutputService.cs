@@ -184,7 +184,6 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
 
             var view = new DualOutputView(outputGuid1, CreateContent(first, outputGuid1), outputGuid2, CreateContent(second, outputGuid2), showVertically);
             Workspace.Show(view, new SmartPartInfo(Caption(first, outputGuid1) + " | " + Caption(second, outputGuid2), string.Empty));
-            Fire("SetOutputTabFocus", new EventArgs<Guid>(outputGuid1));
         }
 
         public void DeleteOutput(Guid cacheId)

@@ -106,7 +106,7 @@ namespace Garnetra.SmartClient.Foundational.Plots.Interface.Services
     internal class CreateSeriesForm : Form
     {
         private readonly TextBox nameBox = new TextBox { Dock = DockStyle.Top, Name = "SeriesName" };
-        private readonly TextBox pointsBox = new TextBox { Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Vertical, Name = "SeriesPoints" };
+        private readonly TextBox pointsBox = new TextBox { Dock = DockStyle.Fill, Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical, Name = "SeriesPoints" };
 
         public CreateSeriesForm()
         {
@@ -125,6 +125,7 @@ namespace Garnetra.SmartClient.Foundational.Plots.Interface.Services
             Controls.Add(new Label { Text = "Series name:", Dock = DockStyle.Top });
             Controls.Add(buttons);
             AcceptButton = ok;
+            ActiveControl = nameBox;
             CancelButton = cancel;
         }
 
