@@ -12,6 +12,13 @@ static int (*queryPointer)(void *, unsigned long, unsigned long *, unsigned long
 static int (*queryClientIds)(void *, long, IdSpec *, long *, IdValue **);
 static int (*clientPid)(IdValue *);
 static void (*idsDestroy)(long, IdValue *);
+static void *(*setErrorHandler)(void *);
+
+// A window can vanish between two calls (a closed menu); its BadWindow error must not end the program.
+static int ignoreError(void *d, void *e)
+{
+    return 0;
+}
 
 static void *display(void)
 {
@@ -23,6 +30,7 @@ static void *display(void)
         getInputFocus = dlsym(x, "XGetInputFocus");
         rootWindow = dlsym(x, "XDefaultRootWindow");
         queryPointer = dlsym(x, "XQueryPointer");
+        setErrorHandler = dlsym(x, "XSetErrorHandler");
         if (r)
         {
             queryClientIds = dlsym(r, "XResQueryClientIds");
@@ -41,9 +49,13 @@ void *GetForegroundWindow(void)
     unsigned long w = 0, root, c = 0;
     int i;
     unsigned int m;
-    if (display()) getInputFocus(dpy, &w, &i);
+    void *old;
+    if (!display()) return 0;
+    old = setErrorHandler(ignoreError);
+    getInputFocus(dpy, &w, &i);
     if (w == 1 && queryPointer(dpy, rootWindow(dpy), &root, &w, &i, &i, &i, &i, &m) && w)
         queryPointer(dpy, w, &root, &c, &i, &i, &i, &i, &m);
+    setErrorHandler(old);
     if (c) w = c;
     return (void *)(w > 1 ? w : 0);
 }
@@ -56,10 +68,15 @@ int GetWindowThreadProcessId(void *hwnd, unsigned int *pid)
     IdValue *ids = 0;
     long n = 0;
     int p = 0;
-    if ((unsigned long)hwnd > 1 && display() && queryClientIds && !queryClientIds(dpy, 1, &spec, &n, &ids))
+    if ((unsigned long)hwnd > 1 && display() && queryClientIds)
     {
-        for (long i = 0; i < n && p <= 0; i++) p = clientPid(&ids[i]);
-        idsDestroy(n, ids);
+        void *old = setErrorHandler(ignoreError);
+        if (!queryClientIds(dpy, 1, &spec, &n, &ids))
+        {
+            for (long i = 0; i < n && p <= 0; i++) p = clientPid(&ids[i]);
+            idsDestroy(n, ids);
+        }
+        setErrorHandler(old);
     }
     if (p < 0) p = 0;
     if (pid) *pid = p;

@@ -13,6 +13,7 @@ using DevExpress.XtraBars.Ribbon;
 using Garnetra.SmartClient.Business.Navigation;
 using Garnetra.SmartClient.Business.Navigation.Model;
 using Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoView;
+using Garnetra.SmartClient.Business.Navigation.CalculationFluidInfoView;
 using Garnetra.SmartClient.Business.Navigation.Views.OutputExplorer;
 using Garnetra.SmartClient.Foundational.FluidUtility.Interface.AuditTrail;
 using Garnetra.SmartClient.Foundational.Output.Interface.Services;
@@ -239,6 +240,11 @@ namespace Business.Navigation.Tests
         public static void Open(string path)
         {
             Ui.Run(() => Pc.OpenProject(path));
+        }
+
+        public static List<object> Parts(string workspace)
+        {
+            return Root.Workspaces[workspace].SmartParts.ToList();
         }
 
         public static IFluidNode Fluid(string name)
