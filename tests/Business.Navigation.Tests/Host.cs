@@ -6,70 +6,31 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
-using CABDevExpress;
-using CABDevExpress.Workspaces;
-using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
 using Garnetra.SmartClient.Business.Navigation;
+using Garnetra.SmartClient.Business.Navigation.CalculationFluidInfoView;
 using Garnetra.SmartClient.Business.Navigation.Model;
 using Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoView;
-using Garnetra.SmartClient.Business.Navigation.CalculationFluidInfoView;
 using Garnetra.SmartClient.Business.Navigation.Views.OutputExplorer;
 using Garnetra.SmartClient.Foundational.FluidUtility.Interface.AuditTrail;
+using Garnetra.SmartClient.Foundational.Output.Interface.Model;
 using Garnetra.SmartClient.Foundational.Output.Interface.Services;
 using Garnetra.SmartClient.Foundational.Simulations.Interface.Model;
 using Garnetra.SmartClient.Foundational.Simulations.Interface.Model.Settings;
+using Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls;
 using Garnetra.SmartClient.Foundational.WorkArea.Interface.Model;
 using Garnetra.SmartClient.Foundational.WorkArea.Interface.Services;
 using Garnetra.SmartClient.Infrastructure.Framework;
 using Garnetra.SmartClient.Infrastructure.Framework.Model.Data.Lists;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.EventBroker;
-using Microsoft.Practices.CompositeUI.UIElements;
-using Microsoft.Practices.CompositeUI.WinForms;
+using Shell;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Business.Navigation.Tests
 {
-    public class TestShell : Form
-    {
-        public string TheDataBaseToOpenFromStart { get; set; }
-
-        public bool InTestMode
-        {
-            get { return false; }
-        }
-
-        public void PromptForClose(FormClosingEventArgs e)
-        {
-            e.Cancel = GarnetraMessageBox.Show("Do you want to exit?", MessageBoxButtons.YesNo) == DialogResult.No;
-        }
-    }
-
-    class Adapter : IUIElementAdapter
-    {
-        readonly Action<object> add, remove;
-
-        public Adapter(Action<object> add, Action<object> remove)
-        {
-            this.add = add;
-            this.remove = remove;
-        }
-
-        public object Add(object uiElement)
-        {
-            add(uiElement);
-            return uiElement;
-        }
-
-        public void Remove(object uiElement)
-        {
-            remove(uiElement);
-        }
-    }
-
     // One UI thread with a message loop runs every test body.
     static class Ui
     {
@@ -92,14 +53,25 @@ namespace Business.Navigation.Tests
             marshal = m;
         }
 
+        // A step that hangs (e.g. in a modal form nobody answers) fails after 30 s; its modal forms are then closed.
         public static void Run(Action action)
         {
+            if (!marshal.InvokeRequired)
+            {
+                action();
+                return;
+            }
             Exception error = null;
-            marshal.Invoke(new Action(() =>
+            var call = marshal.BeginInvoke(new Action(() =>
             {
                 try { action(); }
                 catch (Exception e) { error = e; }
             }));
+            if (!call.AsyncWaitHandle.WaitOne(30000))
+            {
+                marshal.BeginInvoke(new Action(() => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close())));
+                throw new TimeoutException();
+            }
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }
@@ -122,63 +94,41 @@ namespace Business.Navigation.Tests
     static class Host
     {
         public static WorkItem Root, ModuleItem;
-        public static TestShell Shell;
+        public static ShellForm MainForm;
         public static ProjectController Pc;
-        public static byte[] DemoBytes;
+        public static string DemoText;
         public static string StartedWith, StartTitle;
         public static readonly List<string> Messages = new List<string>();
         static readonly Queue<DialogResult> answers = new Queue<DialogResult>();
         static readonly List<System.Windows.Forms.Timer> timers = new List<System.Windows.Forms.Timer>();
 
-        public static WorkAreaService Ws
-        {
-            get { return WorkAreaServiceClient.Service; }
-        }
+        public static readonly string TempRoot = Path.Combine(Path.GetTempPath(), "navtest" + System.Diagnostics.Process.GetCurrentProcess().Id);
 
-        public static IFluidCache Cache
-        {
-            get { return Ws.CurrentFluidCache; }
-        }
+        static readonly string DemoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Demo", "Demo.nfdb");
 
-        public static ISimulationSettingsManager Settings
-        {
-            get { return Root.Items.Get<ISimulationSettingsManager>("SimulationSettings"); }
-        }
+        public static WorkAreaService Ws => WorkAreaServiceClient.Service;
 
-        public static FluidsExplorer Explorer
-        {
-            get { return ModuleItem.Items.Get<FluidsExplorer>("FluidExplorer"); }
-        }
+        public static IFluidCache Cache => Ws.CurrentFluidCache;
 
-        public static OutputExplorer OutputView
-        {
-            get { return (OutputExplorer)Root.Items["OutputExplorer"]; }
-        }
+        public static ISimulationSettingsManager Settings => Root.Items.Get<ISimulationSettingsManager>("SimulationSettings");
+
+        public static FluidsExplorer Explorer => ModuleItem.Items.Get<FluidsExplorer>("FluidExplorer");
+
+        public static OutputExplorer OutputView => (OutputExplorer)Root.Items["OutputExplorer"];
 
         public static void Start()
         {
             if (Root != null)
                 return;
-            DemoBytes = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Demo", "Demo.nfdb"));
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => Directory.Delete(TempRoot, true);
+            DemoText = File.ReadAllText(DemoPath);
             Ui.Run(() =>
             {
                 GarnetraMessageBox.TestAnswer = Answer;
                 NavigationUserSettings.Instance.RecentlyOpenedDatabases = new RoundStack<string>(10);
-                Root = new WorkItem();
-                Shell = new TestShell { Width = 1200, Height = 900 };
-                var ribbon = new RibbonControl();
-                Shell.Controls.Add(ribbon);
-                Root.Items.Add(ribbon, "MainRibbonControl");
-                var menu = ribbon.ApplicationMenu;
-                Root.UIExtensionSites.RegisterSite("ApplicationMenu", new Adapter(i => menu.ItemLinks.Add((BarItem)i), i => menu.ItemLinks.Remove((BarItem)i)));
-                Root.UIExtensionSites.RegisterSite("RecentProjects", new Adapter(i => menu.RightPane.Controls.Add((Control)i), i => menu.RightPane.Controls.Remove((Control)i)));
-                Root.Workspaces.Add(new DockManagerWorkspace(new CustomDockManager(Shell)), "DockWorkspace");
-                Root.Workspaces.Add(new MdiWorkspace(Shell), "MdiWorkspace");
-                Root.Workspaces.Add(new WindowWorkspace(Shell), "ModalWindows");
-                HostServices.Setup(Root);
-                OutputHostServices.Setup(Root);
-                Root.Items.AddNew<Garnetra.SmartClient.Business.Navigation.Module>().Load();
-                Shell.Show();
+                MainForm = new ShellForm(null);
+                Root = (WorkItem)Field(MainForm, "root");
+                MainForm.Show();
                 var info = Root.Workspaces["DockWorkspace"].SmartParts.OfType<CalculationFluidInfoView>().Single();
                 ModuleItem = ((CalculationFluidInfoViewPresenter)Field(info, "_presenter")).WorkItem;
                 Pc = (ProjectController)Field(ModuleItem.Items.FindByType<ModuleController>().Single(), "projectController");
@@ -187,7 +137,7 @@ namespace Business.Navigation.Tests
             Ui.Run(() =>
             {
                 StartedWith = Ws.CurrentProject.DatabaseFileInfo.FullName;
-                StartTitle = Shell.Text;
+                StartTitle = MainForm.Text;
             });
         }
 
@@ -205,6 +155,7 @@ namespace Business.Navigation.Tests
                     Root.Workspaces["ModalWindows"].Close(part);
                 if (Ws.CurrentProject != null)
                     Ws.CloseProject(Ws.CurrentProject.ID);
+                File.WriteAllText(DemoPath, DemoText);
                 OutputServiceClient.Service.ClearOutput();
                 Settings.EquationOfState = EquationOfState.SRK;
                 Settings.PolarCompsModel = PolarCompsModel.Classical;
@@ -229,11 +180,10 @@ namespace Business.Navigation.Tests
         // A copy of the demo database in a new folder, optionally with another database version.
         public static string Db(string version = "3.0", string name = "Test.nfdb")
         {
-            var dir = Path.Combine(Path.GetTempPath(), "navtest", Guid.NewGuid().ToString("N"));
+            var dir = Path.Combine(TempRoot, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var path = Path.Combine(dir, name);
-            File.WriteAllBytes(path, DemoBytes);
-            File.WriteAllText(path, File.ReadAllText(path).Replace(" Version=\"3.0\" Name=", " Version=\"" + version + "\" Name="));
+            File.WriteAllText(path, DemoText.Replace(" Version=\"3.0\" Name=", " Version=\"" + version + "\" Name="));
             return path;
         }
 
@@ -242,54 +192,74 @@ namespace Business.Navigation.Tests
             Ui.Run(() => Pc.OpenProject(path));
         }
 
-        public static List<object> Parts(string workspace)
+        public static RoundStack<string> Recent => NavigationUserSettings.Instance.RecentlyOpenedDatabases;
+
+        public static List<IOutputItem> Outputs => OutputServiceClient.Service.GetAllOutput().ToList();
+
+        public static List<Guid> OutputIds => Ui.Get(() => Outputs.Select(o => o.Id).ToList());
+
+        public static List<object> Windows => Ui.Get(() => Parts("MdiWorkspace"));
+
+        public static IEnumerable<AppMenuFileLabel> Labels => Root.UIExtensionSites["RecentProjects"].Cast<AppMenuFileLabel>();
+
+        public static void Key(Keys keys)
         {
-            return Root.Workspaces[workspace].SmartParts.ToList();
+            Ui.Run(() => ShortCutHelperServiceClient.Service.HandleShortcut(keys));
         }
 
-        public static IFluidNode Fluid(string name)
+        public static List<object> Parts(string workspace) => Root.Workspaces[workspace].SmartParts.ToList();
+
+        public static IFluidNode Fluid(string name) => Cache.GetFluidList().First(f => f.Name == name);
+
+        public static void Fire(string topic, EventArgs e = null)
         {
-            return Cache.GetFluidList().First(f => f.Name == name);
+            Root.EventTopics[topic].Fire(MainForm, e ?? EventArgs.Empty, Root, PublicationScope.Global);
         }
 
-        public static void Fire(string topic)
+        public static void Exec(string command)
         {
-            Root.EventTopics[topic].Fire(Shell, EventArgs.Empty, Root, PublicationScope.Global);
+            Ui.Run(() => Root.Commands[command].Execute());
         }
 
-        public static object Field(object o, string name)
+        public static T Find<T>(Control c, string name) where T : Control => (T)c.Controls.Find(name, true)[0];
+
+        public static FluidExplorerControl Tree => Find<FluidExplorerControl>(Explorer, "FluidsTreeList");
+
+        public static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        public static void Raise(Control c, string method, EventArgs e)
         {
-            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
         }
 
         public static void Click(Control c, int x = 5, int y = 5)
         {
-            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+            Raise(c, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
         }
 
-        public static IEnumerable<Control> All(Control c)
-        {
-            return new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
-        }
+        public static IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
 
-        // Each step answers the next modal form that opens (call on the UI thread before opening it).
-        public static void OnDialogs(params Action<Form>[] steps)
+        public static bool IsOpen(string path) => Ui.Get(() => Ws.IsProjectOpen(new FileInfo(path)));
+
+        // Runs the action on the UI thread; the step answers the first modal form that opens.
+        public static void WithDialog(Action action, Action<Form> step)
         {
-            var done = new HashSet<Form>(Application.OpenForms.Cast<Form>());
-            var i = 0;
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
+            Ui.Run(() =>
             {
-                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !done.Contains(f));
-                if (form == null)
-                    return;
-                done.Add(form);
-                if (++i == steps.Length)
-                    timer.Stop();
-                steps[i - 1](form);
-            };
-            timers.Add(timer);
-            timer.Start();
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                    if (form != null)
+                    {
+                        timer.Stop();
+                        step(form);
+                    }
+                };
+                timers.Add(timer);
+                timer.Start();
+                action();
+            });
         }
 
         // Types the path into a file dialog and presses Save or Open.
