@@ -201,7 +201,7 @@ namespace Garnetra.SmartClient.Foundational.Simulations.Interface.Model.Simulati
         public void RequestResult(bool showProgress)
         {
             var errors = Parameters.GetErrors();
-            if (errors.Length > 0) throw new SimulationException(errors[0].ErrorText);
+            if (errors.Length > 0) throw new SimulationException("The simulation cannot run: " + errors[0].ErrorText);
             var source = Parameters.Fluid;
             var info = Parameters.CommonEosInfo;
             var result = new Fluid { Guid = Guid.NewGuid(), Temporary = temporaryResult, Properties = source.Properties.Clone() };
