@@ -10,9 +10,7 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
 {
     public enum PublicationScope
     {
-        Global,
-        WorkItem,
-        Descendants
+        Global
     }
 
     public enum ThreadOption
@@ -47,21 +45,13 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
             public object Target;
             public MethodInfo Method;
             public ThreadOption Thread;
-            public WorkItem WorkItem;
         }
 
         /// <summary>A control made on the UI thread at the first UserInterface subscription; handlers are marshalled through it.</summary>
         static Control uiMarshaller;
         readonly List<Subscription> subscriptions = new List<Subscription>();
 
-        internal EventTopic(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
-
-        internal void AddSubscription(object target, MethodInfo method, ThreadOption thread, WorkItem workItem)
+        internal void AddSubscription(object target, MethodInfo method, ThreadOption thread)
         {
             if (thread == ThreadOption.UserInterface && uiMarshaller == null)
             {
@@ -70,7 +60,7 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
                 var handle = uiMarshaller.Handle;
             }
             lock (subscriptions)
-                subscriptions.Add(new Subscription { Target = target, Method = method, Thread = thread, WorkItem = workItem });
+                subscriptions.Add(new Subscription { Target = target, Method = method, Thread = thread });
         }
 
         internal void RemoveSubscriptions(object target)
@@ -79,13 +69,12 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
                 subscriptions.RemoveAll(s => s.Target == target);
         }
 
-        /// <summary>Calls every subscriber in the scope; UserInterface subscribers run on the UI thread.</summary>
+        /// <summary>Calls every subscriber (only the global scope is used); UserInterface subscribers run on the UI thread.</summary>
         public void Fire(object sender, EventArgs e, WorkItem workItem, PublicationScope scope)
         {
             List<Subscription> targets;
             lock (subscriptions)
-                targets = subscriptions.Where(s => scope == PublicationScope.Global
-                    || (scope == PublicationScope.WorkItem ? s.WorkItem == workItem : workItem.IsSelfOrAncestorOf(s.WorkItem))).ToList();
+                targets = subscriptions.ToList();
             foreach (var s in targets)
             {
                 var sub = s;

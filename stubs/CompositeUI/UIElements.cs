@@ -21,8 +21,6 @@ namespace Microsoft.Practices.CompositeUI.UIElements
             this.adapter = adapter;
         }
 
-        public int Count { get { return elements.Count; } }
-
         public T Add<T>(T uiElement)
         {
             adapter.Add(uiElement);
@@ -30,16 +28,10 @@ namespace Microsoft.Practices.CompositeUI.UIElements
             return uiElement;
         }
 
-        public void Remove(object uiElement)
-        {
-            if (elements.Remove(uiElement))
-                adapter.Remove(uiElement);
-        }
-
         public void Clear()
         {
-            foreach (var element in elements.ToArray())
-                Remove(element);
+            elements.ForEach(adapter.Remove);
+            elements.Clear();
         }
 
         public IEnumerator<object> GetEnumerator()

@@ -101,20 +101,17 @@ namespace Microsoft.Practices.CompositeUI.WinForms
     public class WindowWorkspace : FormWorkspace
     {
         readonly IWin32Window owner;
-        Form lastActive;
 
         public WindowWorkspace(IWin32Window owner)
         {
             this.owner = owner;
         }
 
-        public override object ActiveSmartPart { get { return SmartPartOf(Form.ActiveForm) ?? SmartPartOf(lastActive); } }
+        public override object ActiveSmartPart { get { return SmartPartOf(Form.ActiveForm); } }
 
         protected override Form CreateForm()
         {
-            var form = new Form { StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false };
-            form.Activated += (s, e) => lastActive = form;
-            return form;
+            return new Form { StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false };
         }
 
         protected override void ShowForm(Form form)

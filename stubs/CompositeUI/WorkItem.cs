@@ -30,8 +30,8 @@ namespace Microsoft.Practices.CompositeUI
         readonly Dictionary<object, List<Action>> unwirers = new Dictionary<object, List<Action>>();
         readonly WorkspaceCollection workspaces = new WorkspaceCollection();
         readonly UIExtensionSiteCollection sites = new UIExtensionSiteCollection();
-        readonly NamedCollection<Command> commands = new NamedCollection<Command>(n => new Command());
-        readonly NamedCollection<EventTopic> topics = new NamedCollection<EventTopic>(n => new EventTopic(n));
+        readonly NamedCollection<Command> commands = new NamedCollection<Command>();
+        readonly NamedCollection<EventTopic> topics = new NamedCollection<EventTopic>();
 
         public WorkItem()
         {
@@ -39,8 +39,8 @@ namespace Microsoft.Practices.CompositeUI
             WorkItems = new WorkItemCollection(this);
         }
 
-        public WorkItem Parent { get; private set; }
-        public WorkItem RootWorkItem { get { return Parent == null ? this : Parent.RootWorkItem; } }
+        WorkItem parent;
+        public WorkItem RootWorkItem { get { return parent == null ? this : parent.RootWorkItem; } }
         public ItemCollection Items { get; private set; }
         public WorkItemCollection WorkItems { get; private set; }
         public WorkspaceCollection Workspaces { get { return RootWorkItem.workspaces; } }
@@ -48,28 +48,14 @@ namespace Microsoft.Practices.CompositeUI
         public NamedCollection<Command> Commands { get { return RootWorkItem.commands; } }
         public NamedCollection<EventTopic> EventTopics { get { return RootWorkItem.topics; } }
 
-        public object BuildUp(object item)
-        {
-            Inject(item);
-            return item;
-        }
-
         /// <summary>Called once the work item is built and placed under its parent.</summary>
         protected virtual void OnBuiltUp()
         {
         }
 
-        internal bool IsSelfOrAncestorOf(WorkItem other)
-        {
-            for (var w = other; w != null; w = w.Parent)
-                if (w == this)
-                    return true;
-            return false;
-        }
-
         internal void SetParent(WorkItem parent)
         {
-            Parent = parent;
+            this.parent = parent;
             Inject(this);
             OnBuiltUp();
         }
@@ -89,7 +75,7 @@ namespace Microsoft.Practices.CompositeUI
         {
             if (type.IsInstanceOfType(this))
                 return this;
-            for (var w = this; w != null; w = w.Parent)
+            for (var w = this; w != null; w = w.parent)
             {
                 var found = w.Items.Values.FirstOrDefault(type.IsInstanceOfType);
                 if (found != null)
@@ -98,7 +84,7 @@ namespace Microsoft.Practices.CompositeUI
             return null;
         }
 
-        void Inject(object item)
+        internal void Inject(object item)
         {
             var type = item.GetType();
             foreach (var p in type.GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
@@ -116,7 +102,7 @@ namespace Microsoft.Practices.CompositeUI
                     foreach (EventSubscriptionAttribute a in m.GetCustomAttributes(typeof(EventSubscriptionAttribute), true))
                     {
                         var topic = EventTopics[a.Topic];
-                        topic.AddSubscription(item, m, a.ThreadOption, this);
+                        topic.AddSubscription(item, m, a.ThreadOption);
                         undo.Add(() => topic.RemoveSubscriptions(item));
                     }
                     foreach (CommandHandlerAttribute a in m.GetCustomAttributes(typeof(CommandHandlerAttribute), true))
@@ -167,7 +153,14 @@ namespace Microsoft.Practices.CompositeUI
         }
 
         internal IEnumerable<object> Values { get { return items.Values.ToList(); } }
-        public object this[string id] { get { return Get(id); } }
+        public object this[string id]
+        {
+            get
+            {
+                object item;
+                return items.TryGetValue(id, out item) ? item : null;
+            }
+        }
 
         public T AddNew<T>()
         {
@@ -194,18 +187,12 @@ namespace Microsoft.Practices.CompositeUI
             var component = item as IComponent;
             if (component != null)
                 component.Disposed += (s, e) => Remove(item);
-            owner.BuildUp(item);
-        }
-
-        public object Get(string id)
-        {
-            object item;
-            return items.TryGetValue(id, out item) ? item : null;
+            owner.Inject(item);
         }
 
         public T Get<T>(string id)
         {
-            return Get(id) is T ? (T)Get(id) : default(T);
+            return this[id] is T item ? item : default(T);
         }
 
         public ICollection<T> FindByType<T>()
@@ -239,15 +226,9 @@ namespace Microsoft.Practices.CompositeUI
     }
 
     /// <summary>Named objects (commands, event topics) created on first use.</summary>
-    public class NamedCollection<T>
+    public class NamedCollection<T> where T : new()
     {
         readonly Dictionary<string, T> map = new Dictionary<string, T>();
-        readonly Func<string, T> create;
-
-        internal NamedCollection(Func<string, T> create)
-        {
-            this.create = create;
-        }
 
         public T this[string name]
         {
@@ -257,7 +238,7 @@ namespace Microsoft.Practices.CompositeUI
                 {
                     T value;
                     if (!map.TryGetValue(name, out value))
-                        map[name] = value = create(name);
+                        map[name] = value = new T();
                     return value;
                 }
             }

@@ -1,6 +1,5 @@
 // Working replacement of the DevExpress docking panels (docked, floating, hidden; sizing by the edge) on Windows Forms.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
@@ -13,9 +12,7 @@ namespace DevExpress.XtraBars.Docking
         Float,
         Top,
         Bottom,
-        Left,
-        Right,
-        Fill
+        Right
     }
 
     public enum DockVisibility
@@ -242,7 +239,6 @@ namespace DevExpress.XtraBars.Docking
             {
                 case DockingStyle.Top: Padding = new Padding(0, caption, 0, grip); break;
                 case DockingStyle.Bottom: Padding = new Padding(0, caption + grip, 0, 0); break;
-                case DockingStyle.Left: Padding = new Padding(0, caption, grip, 0); break;
                 case DockingStyle.Right: Padding = new Padding(grip, caption, 0, 0); break;
                 default: Padding = new Padding(0, caption, 0, 0); break;
             }
@@ -274,7 +270,6 @@ namespace DevExpress.XtraBars.Docking
             {
                 case DockingStyle.Top: return p.Y >= Height - Grip;
                 case DockingStyle.Bottom: return p.Y < Grip;
-                case DockingStyle.Left: return p.X >= Width - Grip;
                 case DockingStyle.Right: return p.X < Grip;
             }
             return false;
@@ -322,7 +317,6 @@ namespace DevExpress.XtraBars.Docking
                 int dx = e.X - _downPoint.X, dy = e.Y - _downPoint.Y;
                 var size = _dock == DockingStyle.Top ? new Size(Width, _startSize.Height + dy)
                     : _dock == DockingStyle.Bottom ? new Size(Width, Height - dy)
-                    : _dock == DockingStyle.Left ? new Size(_startSize.Width + dx, Height)
                     : new Size(Width - dx, Height);
                 var args = new SizingEventArgs(this, size);
                 DockManager.RaiseSizing(args);
@@ -362,7 +356,6 @@ namespace DevExpress.XtraBars.Docking
     /// </summary>
     public class DockManager : Component
     {
-        readonly List<DockPanel> _panels = new List<DockPanel>();
         DockPanel _active;
 
         public DockManager(Form form)
@@ -417,14 +410,12 @@ namespace DevExpress.XtraBars.Docking
         {
             var panel = new DockPanel(this, dock);
             panel.Enter += (s, e) => ActivePanel = panel;
-            _panels.Add(panel);
             Place(panel);
             return panel;
         }
 
         public void RemovePanel(DockPanel panel)
         {
-            _panels.Remove(panel);
             if (_active == panel)
                 ActivePanel = null;
             panel.MakeDocked();
@@ -447,9 +438,7 @@ namespace DevExpress.XtraBars.Docking
             {
                 case DockingStyle.Top: ((Control)panel).Dock = DockStyle.Top; break;
                 case DockingStyle.Bottom: ((Control)panel).Dock = DockStyle.Bottom; break;
-                case DockingStyle.Left: ((Control)panel).Dock = DockStyle.Left; break;
-                case DockingStyle.Right: ((Control)panel).Dock = DockStyle.Right; break;
-                default: ((Control)panel).Dock = DockStyle.Fill; break;
+                default: ((Control)panel).Dock = DockStyle.Right; break;
             }
             if (panel.Parent != Form)
                 Form.Controls.Add(panel);
@@ -458,7 +447,7 @@ namespace DevExpress.XtraBars.Docking
             int fills = Form.Controls.Cast<Control>().Count(c => c != panel && c.Dock == DockStyle.Fill);
             foreach (Control c in Form.Controls.Cast<Control>().Where(c => c != panel && c.Dock == DockStyle.Fill).ToList())
                 c.BringToFront();
-            Form.Controls.SetChildIndex(panel, panel.Dock == DockingStyle.Fill ? 0 : fills);
+            Form.Controls.SetChildIndex(panel, fills);
             panel.Visibility = panel.Visibility;
         }
     }

@@ -43,13 +43,6 @@ namespace DevExpress.XtraEditors.Controls
 {
     public class CustomDisplayTextEventArgs : EventArgs
     {
-        public CustomDisplayTextEventArgs(object value, string displayText)
-        {
-            Value = value;
-            DisplayText = displayText;
-        }
-
-        public object Value { get; private set; }
         public string DisplayText { get; set; }
     }
 }

@@ -11,10 +11,6 @@ namespace DevExpress.XtraLayout.Utils
 {
     public struct Padding
     {
-        public Padding(int all) : this(all, all, all, all)
-        {
-        }
-
         public Padding(int left, int right, int top, int bottom)
         {
             Left = left;
@@ -40,7 +36,6 @@ namespace DevExpress.XtraLayout
     public class BaseLayoutItem : Component, ISupportInitialize
     {
         public string Name { get; set; }
-        public string Text { get; set; }
         public string CustomizationFormText { get; set; }
         public Point Location { get; set; }
         public Size Size { get; set; }

@@ -234,10 +234,6 @@ namespace DevExpress.XtraEditors.DXErrorProvider
 {
     public enum ErrorType
     {
-        None,
-        Default,
-        Information,
-        Warning,
         Critical
     }
 
@@ -248,25 +244,11 @@ namespace DevExpress.XtraEditors.DXErrorProvider
 
     public class ErrorInfo : IErrorInfoHandler
     {
-        public ErrorInfo()
-        {
-            ErrorText = string.Empty;
-        }
-
-        public ErrorInfo(string errorText, ErrorType errorType)
-        {
-            ErrorText = errorText;
-            ErrorType = errorType;
-        }
-
-        public string ErrorText { get; set; }
-        public ErrorType ErrorType { get; set; }
+        public string ErrorText { get; private set; } = string.Empty;
 
         public void AddErrorInfo(string errorText, ErrorType errorType)
         {
             ErrorText = string.IsNullOrEmpty(ErrorText) ? errorText : ErrorText + Environment.NewLine + errorText;
-            if (errorType > ErrorType)
-                ErrorType = errorType;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -162,22 +161,10 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.OutputExplorer
             return node.NodeType == OutputNodeType.PlotNode || node.NodeType == OutputNodeType.PlotSummaryNode;
         }
 
-        private static IEnumerable<TreeListNode> AllNodes(IEnumerable nodes)
-        {
-            foreach (TreeListNode node in nodes)
-            {
-                yield return node;
-                foreach (TreeListNode child in AllNodes(node.Nodes))
-                {
-                    yield return child;
-                }
-            }
-        }
-
         // A node with that guid, else the first node showing part of the output with that id.
         private TreeListNode FindNode(Guid guid)
         {
-            var nodes = AllNodes(OutputTreeList.Nodes).ToList();
+            List<TreeListNode> nodes = OutputTreeList.GetNodeList();
             return nodes.FirstOrDefault(n => OutputNodeOf(n).Guid == guid)
                 ?? nodes.FirstOrDefault(n => HasOutput(OutputNodeOf(n)) && OutputNodeOf(n).CacheItemGuid == guid);
         }

@@ -189,7 +189,7 @@ namespace Garnetra.SmartClient.Foundational.FluidUtility.Interface.AuditTrail
         {
             temporaryCharFluid = fluid;
             if (raiseEvent && Cache != null)
-                Cache.FireCurrentFluidChanged(Guid, true);
+                Cache.FireCurrentFluidChanged(true);
         }
 
         public bool CharacterizationPerformed
@@ -244,8 +244,6 @@ namespace Garnetra.SmartClient.Foundational.FluidUtility.Interface.AuditTrail
         {
             get { return Cache == null ? 0 : Cache.GetFluidList().Where(f => !f.TemporaryFluid).ToList().IndexOf(this) + 1; }
         }
-
-        public string LumpingScheme { get; internal set; }
     }
 }
 
@@ -253,14 +251,13 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
 {
     public class Project : IProject
     {
-        readonly WorkAreaService service;
         readonly DatabaseInformation information;
         FileStream heldStream;
 
         // A writable project with keepOpen holds the file (locked) until it is disposed.
         internal Project(WorkAreaService service, FileInfo file, bool readOnlyMode, ReadOnly access, bool keepOpen, bool lockFile)
         {
-            this.service = service;
+            Service = service;
             ID = Guid.NewGuid();
             DatabaseFileInfo = file;
             information = service.GetDatabaseStatus(file);
@@ -293,7 +290,7 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
         public bool ChangesToReadOnly { get; private set; }
         public ICollection<string> FlowSimulationCache { get; private set; }
         internal FluidCache Cache { get; private set; }
-        internal WorkAreaService Service { get { return service; } }
+        internal WorkAreaService Service { get; private set; }
 
         public IFluidCache FluidCache
         {
@@ -415,7 +412,7 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
         public void SetCurrentFluid(Guid fluidGuid, bool onlyCharacterizedFluidChanged)
         {
             currentFluidGuid = GetFluidNode(fluidGuid) != null ? fluidGuid : Guid.Empty;
-            FireCurrentFluidChanged(currentFluidGuid, onlyCharacterizedFluidChanged);
+            FireCurrentFluidChanged(onlyCharacterizedFluidChanged);
         }
 
         public void SetTemporaryCharFluid(Guid fluidGuid, IFluidUi characterizedFluid)
@@ -428,8 +425,8 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
         public IFluidNode SaveCharacterizedFluid(IFluidUi fluid, IFluidIdentificationText identificationText)
         {
             var source = (FluidNode)GetFluidNode(fluid.Guid);
-            var copy = (Fluid)(source != null ? source.CharacterizedFluid : fluid).DeepClone();
-            copy.Guid = Guid.NewGuid();
+            var original = source != null ? source.CharacterizedFluid : fluid;
+            var copy = CloneFluid((Fluid)original, original.Properties.FluidName);
             copy.Temporary = false;
             copy.Properties.IsCharacterized = true;
             if (identificationText != null) copy.Properties.CopyIdentificationText(identificationText);
@@ -524,17 +521,10 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
             nodes.OfType<FluidNode>().ToList().ForEach(n => n.StoredFluid.Characterization = null);
         }
 
+        // The nodes show no lumping scheme here, so only the fluids' nodes are refreshed.
         public void UpdateLumpingSchemeOnFluidNodes(bool raiseEvent)
         {
-            var changed = new List<Guid>();
-            foreach (FluidNode node in GetFluidList())
-            {
-                var scheme = string.Join(", ", node.StoredFluid.Components.Where(c => c.Pseudo).Select(c => c.Name));
-                if (node.LumpingScheme == scheme) continue;
-                node.LumpingScheme = scheme;
-                changed.Add(node.Guid);
-            }
-            if (raiseEvent && changed.Count > 0) Fire(changed);
+            if (raiseEvent && FluidCount > 0) Fire(GetFluidList().Select(f => f.Guid));
         }
 
         // A stored fluid that was edited is written; an edited temporary characterized fluid only changes the current fluid.
@@ -545,7 +535,7 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
             if (node.Fluid == fluid)
                 Changed(new[] { fluid.Guid });
             else
-                FireCurrentFluidChanged(fluid.Guid, true);
+                FireCurrentFluidChanged(true);
         }
 
         // Copies fluids into this cache (new guids where taken); sub-fluid and group relations are kept where possible.
@@ -638,9 +628,9 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
             project.Service.Fire(WorkAreaEventTopics.FluidCacheChanged, this, new FluidCacheEventArgs(affected));
         }
 
-        internal void FireCurrentFluidChanged(Guid fluidGuid, bool onlyCharacterizedFluidChanged)
+        internal void FireCurrentFluidChanged(bool onlyCharacterizedFluidChanged)
         {
-            project.Service.Fire(WorkAreaEventTopics.CurrentFluidChanged, this, new CurrentFluidChangedEventArgs(fluidGuid, onlyCharacterizedFluidChanged));
+            project.Service.Fire(WorkAreaEventTopics.CurrentFluidChanged, this, new CurrentFluidChangedEventArgs(onlyCharacterizedFluidChanged));
         }
     }
 }

@@ -253,8 +253,6 @@ namespace Garnetra.SmartClient.Foundational.FluidUtility.Interface.AuditTrail
         string FluidVersionComment { get; }
         // 1-based position among the project's permanent fluids.
         int SortedPositionIndex { get; }
-        // Pseudo-component names of the fluid, set by IFluidCache.UpdateLumpingSchemeOnFluidNodes.
-        string LumpingScheme { get; }
     }
 }
 
@@ -262,13 +260,11 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Model
 {
     public class CurrentFluidChangedEventArgs : EventArgs
     {
-        public CurrentFluidChangedEventArgs(Guid fluidGuid, bool onlyCharacterizedFluidChanged)
+        public CurrentFluidChangedEventArgs(bool onlyCharacterizedFluidChanged)
         {
-            FluidGuid = fluidGuid;
             OnlyCharacterizedFluidChanged = onlyCharacterizedFluidChanged;
         }
 
-        public Guid FluidGuid { get; private set; }
         public bool OnlyCharacterizedFluidChanged { get; private set; }
     }
 

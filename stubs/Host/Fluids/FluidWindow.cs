@@ -27,7 +27,6 @@ namespace Garnetra.SmartClient.Foundational.FluidUi.Interface.UI
         public FluidWindow(IFluidUi fluid, bool readOnly)
         {
             this.fluid = fluid;
-            ReadOnly = readOnly;
             Size = new Size(480, 460);
             var p = fluid.Properties;
             name.Text = p.FluidName;
@@ -69,8 +68,6 @@ namespace Garnetra.SmartClient.Foundational.FluidUi.Interface.UI
             Controls.Add(buttons);
             Text = (readOnly ? "View fluid - " : "Edit fluid - ") + p.FluidName;
         }
-
-        public bool ReadOnly { get; private set; }
 
         public event EventHandler Accepted;
 

@@ -50,6 +50,7 @@ namespace Garnetra.SmartClient.Infrastructure.Framework.Model.Data.Lists
     public class RoundStack<T> : IEnumerable<T>
     {
         readonly List<T> items = new List<T>();
+        readonly int capacity;
 
         public RoundStack() : this(10)
         {
@@ -57,10 +58,8 @@ namespace Garnetra.SmartClient.Infrastructure.Framework.Model.Data.Lists
 
         public RoundStack(int capacity)
         {
-            Capacity = capacity;
+            this.capacity = capacity;
         }
-
-        public int Capacity { get; private set; }
 
         public int Count
         {
@@ -70,7 +69,7 @@ namespace Garnetra.SmartClient.Infrastructure.Framework.Model.Data.Lists
         public void Push(T item)
         {
             items.Insert(0, item);
-            if (items.Count > Capacity)
+            if (items.Count > capacity)
             {
                 items.RemoveAt(items.Count - 1);
             }
@@ -78,7 +77,7 @@ namespace Garnetra.SmartClient.Infrastructure.Framework.Model.Data.Lists
 
         public void Add(T item)
         {
-            if (items.Count < Capacity)
+            if (items.Count < capacity)
             {
                 items.Add(item);
             }
@@ -110,12 +109,12 @@ namespace Garnetra.SmartClient.Infrastructure.Framework.Model.UnitValues
 {
     public class UnitValueString
     {
-        public UnitValueString(string value)
-        {
-            Value = value;
-        }
+        readonly string value;
 
-        public string Value { get; private set; }
+        UnitValueString(string value)
+        {
+            this.value = value;
+        }
 
         public static explicit operator UnitValueString(string value)
         {
@@ -124,33 +123,24 @@ namespace Garnetra.SmartClient.Infrastructure.Framework.Model.UnitValues
 
         public override string ToString()
         {
-            return Value;
+            return value;
         }
     }
 }
 
 namespace Garnetra.SmartClient.Infrastructure.Framework.Model.Utility
 {
-    // Shows the wait cursor on the control (or the whole application) until disposed.
+    // Shows the wait cursor on the whole application until disposed (callers pass no control).
     public class WaitCursor : IDisposable
     {
-        readonly Control control;
-
         public WaitCursor(Control control)
         {
-            this.control = control;
-            if (control != null)
-                control.UseWaitCursor = true;
-            else
-                Application.UseWaitCursor = true;
+            Application.UseWaitCursor = true;
         }
 
         public void Dispose()
         {
-            if (control != null)
-                control.UseWaitCursor = false;
-            else
-                Application.UseWaitCursor = false;
+            Application.UseWaitCursor = false;
         }
     }
 }

@@ -207,7 +207,7 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
             project.Dispose();
             current = null;
             Fire(WorkAreaEventTopics.ProjectListChanged, this, EventArgs.Empty);
-            Fire(WorkAreaEventTopics.CurrentFluidChanged, this, new CurrentFluidChangedEventArgs(Guid.Empty, false));
+            Fire(WorkAreaEventTopics.CurrentFluidChanged, this, new CurrentFluidChangedEventArgs(false));
         }
 
         public void CopyFluidsBetweenProjects(IProject sourceProject, IProject targetProject, IEnumerable<IBasicNode> nodes)

@@ -50,20 +50,17 @@ namespace Garnetra.SmartClient.Foundational.Simulations.Interface.Model.Paramete
 {
     public interface IMultiFluidParameters
     {
-        MixOption MixOption { get; }
         IList<FluidAmountDataPointBase> SelectedFluids { get; }
         FluidAmountDataPointBase GetDataPoint(int index);
     }
 
     public class MultiFluidParameters : IMultiFluidParameters
     {
-        public MultiFluidParameters(MixOption mixOption)
+        public MultiFluidParameters()
         {
-            MixOption = mixOption;
             SelectedFluids = new List<FluidAmountDataPointBase>();
         }
 
-        public MixOption MixOption { get; private set; }
         public IList<FluidAmountDataPointBase> SelectedFluids { get; private set; }
 
         public FluidAmountDataPointBase GetDataPoint(int index)
@@ -154,7 +151,7 @@ namespace Garnetra.SmartClient.Foundational.Simulations.Interface.Model.Simulati
     {
         public IMultiFluidParameters CreateNewParameters(MixOption mixOption)
         {
-            return new MultiFluidParameters(mixOption);
+            return new MultiFluidParameters();
         }
 
         public void Execute(IMultiFluidParameters parameters)

@@ -195,13 +195,7 @@ namespace Garnetra.SmartClient.Infrastructure.Framework
 
     public static class ShortCutHelperServiceClient
     {
-        static ShortCutHelperService service = new ShortCutHelperService();
-
-        public static ShortCutHelperService Service
-        {
-            get { return service; }
-            set { service = value; }
-        }
+        public static ShortCutHelperService Service { get; } = new ShortCutHelperService();
     }
 }
 

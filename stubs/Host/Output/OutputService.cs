@@ -65,18 +65,11 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
             return modules.First(m => m.ResultType != null && m.ResultType.IsAssignableFrom(resultType));
         }
 
-        // The icon is drawn from the module's name: its initial on a colour taken from the name.
+        // The icon is the module's initial on a colour taken from its name.
         private static ModuleDescriptor Module(Guid id, string name, Type resultType)
         {
-            var icon = new Bitmap(16, 16);
-            using (var g = Graphics.FromImage(icon))
-            using (var font = new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Bold))
-            {
-                var hash = name.Aggregate(7, (h, c) => h * 31 + c);
-                g.Clear(Color.FromArgb(255, 60 + (hash & 0x7F), 60 + ((hash >> 7) & 0x7F), 60 + ((hash >> 14) & 0x7F)));
-                g.DrawString(name.Substring(0, 1), font, Brushes.White, 1, 1);
-            }
-
+            var hash = name.Aggregate(7, (h, c) => h * 31 + c);
+            var icon = WorkspaceImageList.LetterIcon(name.Substring(0, 1), Color.FromArgb(255, 60 + (hash & 0x7F), 60 + ((hash >> 7) & 0x7F), 60 + ((hash >> 14) & 0x7F)));
             return new ModuleDescriptor { ID = id, Name = name, Icon = icon, ResultType = resultType };
         }
     }
@@ -94,6 +87,12 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
         private IWorkspace Workspace
         {
             get { return root.Workspaces["MdiWorkspace"]; }
+        }
+
+        // The module's output explorer view (the output service cannot name its type).
+        private dynamic Explorer
+        {
+            get { return root.Items["OutputExplorer"]; }
         }
 
         public IEnumerable<IOutputItem> GetAllOutput()
@@ -165,7 +164,7 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
         {
             if (Find(cacheId) == null)
             {
-                ((dynamic)root.Items["OutputExplorer"]).DisplayDataRemovedInfo();
+                Explorer.DisplayDataRemovedInfo();
                 return;
             }
 
@@ -178,7 +177,7 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
             var second = Find(outputGuid2);
             if (first == null || second == null)
             {
-                ((dynamic)root.Items["OutputExplorer"]).DisplayDataRemovedInfo();
+                Explorer.DisplayDataRemovedInfo();
                 return;
             }
 
@@ -197,14 +196,14 @@ namespace Garnetra.SmartClient.Foundational.Output.Interface.Services
             var removed = items.Where(i => i == item || i.SimulationGuid == item.Id).ToList();
             items.RemoveAll(removed.Contains);
             CloseWindows(id => removed.Any(r => Owns(r, id)));
-            ((dynamic)root.Items["OutputExplorer"]).RedrawTree(Guid.Empty);
+            Explorer.RedrawTree(Guid.Empty);
         }
 
         public void ClearOutput()
         {
             items.Clear();
             CloseWindows(id => true);
-            ((dynamic)root.Items["OutputExplorer"]).RedrawTree(Guid.Empty);
+            Explorer.RedrawTree(Guid.Empty);
         }
 
         // plotIndex >= 0 writes that plot of the item, a negative index all of its plots.

@@ -30,6 +30,21 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim
 
             return ImageList16x16.Images.IndexOfKey(key);
         }
+
+        // A 16x16 icon: the letter in white on a disc of the colour.
+        internal static Image LetterIcon(string letter, Color color)
+        {
+            var image = new Bitmap(16, 16);
+            using (var g = Graphics.FromImage(image))
+            using (var brush = new SolidBrush(color))
+            using (var font = new Font(FontFamily.GenericSansSerif, 7f, FontStyle.Bold))
+            {
+                g.FillEllipse(brush, 1, 1, 14, 14);
+                TextRenderer.DrawText(g, letter, font, new Rectangle(0, 0, 16, 16), Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            }
+
+            return image;
+        }
     }
 }
 

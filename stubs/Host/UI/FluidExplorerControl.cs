@@ -23,6 +23,7 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
         const string TypeLetters = "DGCPN";
         static readonly Color[] TypeColors = { Color.DimGray, Color.MediumPurple, Color.SeaGreen, Color.RoyalBlue, Color.DarkOrange };
         static readonly Guid[] TypeImageKeys = TypeNames.Select(n => Guid.NewGuid()).ToArray();
+        static readonly Image[] TypeImages = TypeColors.Select((c, i) => WorkspaceImageList.LetterIcon(TypeLetters.Substring(i, 1), c)).ToArray();
         readonly TreeListColumn nameColumn, descriptionColumn;
         bool fitColumns;
 
@@ -130,19 +131,7 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
 
         static int TypeImage(int type)
         {
-            if (!WorkspaceImageList.ImageList16x16.Images.ContainsKey(TypeImageKeys[type].ToString()))
-            {
-                var image = new Bitmap(16, 16);
-                using (var g = Graphics.FromImage(image))
-                using (var brush = new SolidBrush(TypeColors[type]))
-                using (var font = new Font(FontFamily.GenericSansSerif, 7f, FontStyle.Bold))
-                {
-                    g.FillEllipse(brush, 1, 1, 14, 14);
-                    TextRenderer.DrawText(g, TypeLetters.Substring(type, 1), font, new Rectangle(0, 0, 16, 16), Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-                }
-                return WorkspaceImageList.GetImageIndex(TypeImageKeys[type], image);
-            }
-            return WorkspaceImageList.ImageList16x16.Images.IndexOfKey(TypeImageKeys[type].ToString());
+            return WorkspaceImageList.GetImageIndex(TypeImageKeys[type], TypeImages[type]);
         }
 
         // The fluid type under the mouse ("Plus", "Characterized", ...); null off a fluid.
