@@ -116,7 +116,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             barButtonItemOpenDatabase.Description);
             WorkItem.UIExtensionSites["ApplicationMenu"].Add(barButtonItemOpenDatabase);
             WorkItem.Commands["OpenProject"].AddInvoker(barButtonItemOpenDatabase, "ItemClick");
-            ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.O | Keys.Control, OpenBrowseProject);
+            ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.O | Keys.Control, () => OnOpenProject(this, EventArgs.Empty));
 
             barButtonItemNewProject = new BarButtonItem
                                           {

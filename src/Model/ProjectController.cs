@@ -441,11 +441,10 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 							nonFadingWaitForm.CloseWaitForm();
 						}
 						break;
-					// An old-version target gets only a message and the method still returns OK,
-					// with no fluids copied.
+					// An old-version target must be upgraded first, so the user must pick another file.
 					case DatabaseStatus.ToOld:
 						GarnetraMessageBox.Show(DatabaseStrings.StatusOlderUpdate(databaseInformation.Information.DatabaseNovaVersion));
-						break;
+						return DialogResult.Retry;
 					default:
 						throw new Exception(string.Format("Enum not implemented: {0}", databaseInformation.Status));
 				}
