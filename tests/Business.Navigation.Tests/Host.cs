@@ -121,6 +121,8 @@ namespace Business.Navigation.Tests
             if (Root != null)
                 return;
             AppDomain.CurrentDomain.DomainUnload += (s, e) => Directory.Delete(TempRoot, true);
+            // Mono's file dialog hangs when the last folder it remembers from an earlier run is gone.
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config"));
             DemoText = File.ReadAllText(DemoPath);
             Ui.Run(() =>
             {

@@ -18,6 +18,7 @@ using Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoView;
 using Garnetra.SmartClient.Business.Navigation.Views.OutputExplorer;
 using Garnetra.SmartClient.Foundational.FluidRepository.Interface.Repository;
 using Garnetra.SmartClient.Foundational.FluidUi.Interface.Model;
+using Garnetra.SmartClient.Foundational.FluidUi.Interface.Services;
 using Garnetra.SmartClient.Foundational.FluidUtility.Interface.AuditTrail;
 using Garnetra.SmartClient.Foundational.Output.Interface.Model;
 using Garnetra.SmartClient.Foundational.Output.Interface.Services;
@@ -56,9 +57,15 @@ namespace Business.Navigation.Tests
         [InlineData("locked", "in use by another program", false)]
         [InlineData("missing", "was not found", false)]
         [InlineData("open", "already open", true)]
+        [InlineData("window", "close all open menus", false)]
         public void OpenDatabase_EachStatus(string kind, string message, bool opened)
         {
             var path = Db(kind.Contains(".") ? kind : "3.0");
+            if (kind == "window")
+            {
+                Open(Db());
+                Ui.Run(() => FluidServiceClient.Service.ViewFluid(Fluid("Well A-1").Fluid));
+            }
             if (kind == "bad")
                 File.WriteAllText(path, "<FluidDatabase");
             if (kind == "missing")
@@ -70,6 +77,8 @@ namespace Business.Navigation.Tests
             {
                 if (kind == "3.0")
                     WithDialog(() => Key(Keys.Control | Keys.O), FileDialog(path));
+                else if (kind == "window")
+                    Key(Keys.Control | Keys.O);
                 else
                     Open(path);
             }
@@ -341,6 +350,21 @@ namespace Business.Navigation.Tests
             Assert.Equal(expected, Ui.Get(() => Pc.CloseOpenProjects(formClosing)));
             Assert.Equal(prompts, Messages.Count);
             Assert.Equal(closed, Ui.Get(() => Ws.CurrentProject == null));
+        }
+
+        [Theory]
+        [InlineData("2.0", "must be upgraded before fluids can be copied")]
+        [InlineData("4.0", "newer version")]
+        public void ExportTarget_WrongVersion_AsksForAnother(string version, string message)
+        {
+            Open(Db());
+            var target = Db(version);
+            var before = File.ReadAllText(target);
+            var result = DialogResult.None;
+            WithDialog(() => result = (DialogResult)Pc.GetType().GetMethod("SaveAs", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Pc, null), FileDialog(target));
+            Assert.Equal(DialogResult.Retry, result);
+            Assert.Contains(message, Messages.Single());
+            Assert.Equal(before, File.ReadAllText(target));
         }
 
         [Theory]
