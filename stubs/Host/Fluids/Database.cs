@@ -20,6 +20,8 @@ namespace Garnetra.SmartClient.Foundational.FluidRepository.Interface.Repository
     public class GroupRecord
     {
         [XmlAttribute] public Guid Guid { get; set; }
+        // Parent fluid; Guid.Empty for a root group.
+        [XmlAttribute] public Guid Parent { get; set; }
         [XmlAttribute] public string Name { get; set; }
         [XmlAttribute] public int Index { get; set; }
     }
@@ -341,7 +343,7 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
         internal FluidCache(Project project, FluidDatabaseFile data)
         {
             this.project = project;
-            var nodes = data.Groups.Select(g => new { g.Index, Parent = Guid.Empty, Node = (BasicNode)new GroupNode { Guid = g.Guid, GroupName = g.Name } })
+            var nodes = data.Groups.Select(g => new { g.Index, g.Parent, Node = (BasicNode)new GroupNode { Guid = g.Guid, GroupName = g.Name } })
                 .Concat(data.Fluids.Select(f => new { f.Index, f.Parent, Node = (BasicNode)new FluidNode(f) { Cache = this } }))
                 .OrderBy(n => n.Index).ToList();
             var byGuid = nodes.ToDictionary(n => n.Node.Guid, n => n.Node);
@@ -579,7 +581,7 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
                 var group = node as GroupNode;
                 if (group != null)
                 {
-                    data.Groups.Add(new GroupRecord { Guid = group.Guid, Name = group.GroupName, Index = index++ });
+                    data.Groups.Add(new GroupRecord { Guid = group.Guid, Parent = node.ParentNode == null ? Guid.Empty : node.ParentNode.Guid, Name = group.GroupName, Index = index++ });
                     continue;
                 }
                 var fluid = ((FluidNode)node).StoredFluid;

@@ -11,6 +11,7 @@ using DevExpress.XtraTreeList.Nodes;
 using Garnetra.SmartClient.Foundational.FluidUtility.Interface.AuditTrail;
 using Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls;
 using Garnetra.SmartClient.Foundational.WorkArea.Interface.Model;
+using Garnetra.SmartClient.Foundational.WorkArea.Interface.Services;
 
 namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
 {
@@ -223,18 +224,18 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
             FocusedColumn = nameColumn;
         }
 
-        // Edits the focused group's name in place; Enter or leaving the box stores it, Escape cancels.
+        // Edits the focused group's or fluid's name in place; Enter or leaving the box stores it, Escape cancels.
         public void RenameGroup()
         {
             var node = FocusedNode;
-            var group = GetGroupNodeFromTreeListNode(node);
-            if (group == null || Project == null)
+            var basicNode = GetBasicNodeFromTreeListNode(node);
+            if (basicNode == null || Project == null)
                 return;
             MakeNodeVisible(node);
             var bounds = NameCellBounds(node);
             if (bounds.IsEmpty)
                 return;
-            var box = new NameEditBox { Bounds = bounds, Text = group.Name, Font = Font };
+            var box = new NameEditBox { Bounds = bounds, Text = basicNode.Name, Font = Font };
             box.Finished = commit =>
             {
                 // Focus goes back to the tree before the box goes, so it never leaves the control.
@@ -243,10 +244,17 @@ namespace Garnetra.SmartClient.Foundational.UI.PVTsim.UserControls
                 Controls.Remove(box);
                 BeginInvoke(new Action(box.Dispose));
                 var name = box.Text.Trim();
-                if (commit && name.Length > 0 && name != group.Name)
+                if (commit && name.Length > 0 && name != basicNode.Name)
                 {
                     node.SetValue(0, name);
-                    Project.FluidCache.RenameGroup(group, name);
+                    var fluid = basicNode as IFluidNode;
+                    if (fluid == null)
+                        Project.FluidCache.RenameGroup((IGroupNode)basicNode, name);
+                    else
+                    {
+                        fluid.Fluid.Properties.FluidName = name;
+                        ((FluidCache)Project.FluidCache).FluidEdited(fluid.Fluid);
+                    }
                 }
             };
             Controls.Add(box);
