@@ -264,6 +264,19 @@ namespace Business.Navigation.Tests
             Assert.False(Ui.Get(() => Fluid("Injection water mix").TemporaryFluid || Permanent.Enabled));
         }
 
+        [Fact]
+        public void InfoBar_ShowsEveryLabelInFull()
+        {
+            Open(Db());
+            Ui.Run(() =>
+            {
+                MainForm.Width = 1400;
+                Cache.SetCurrentFluid(Fluid("Well D-1").Guid, false);
+            });
+            var panel = Ui.Get(() => Find<Control>(Info, "InfoFlowPanel"));
+            Assert.Empty(Ui.Get(() => panel.Controls.Cast<Control>().Where(l => l.Visible && (l.Right > panel.ClientSize.Width || l.Bottom > panel.ClientSize.Height)).Select(l => l.Text).ToList()));
+        }
+
         static Control Info => Root.Workspaces["DockWorkspace"].SmartParts.OfType<Garnetra.SmartClient.Business.Navigation.CalculationFluidInfoView.CalculationFluidInfoView>().Single();
 
         static Button Permanent => Find<Button>(Info, "MakePermanentButton");

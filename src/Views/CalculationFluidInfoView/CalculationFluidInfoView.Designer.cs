@@ -98,7 +98,7 @@ namespace Garnetra.SmartClient.Business.Navigation.CalculationFluidInfoView
             this.InfoFlowPanel.Name = "InfoFlowPanel";
             this.InfoFlowPanel.Size = new System.Drawing.Size(1100, 30);
             this.InfoFlowPanel.TabIndex = 0;
-            this.InfoFlowPanel.WrapContents = false;
+            this.InfoFlowPanel.Layout += new System.Windows.Forms.LayoutEventHandler(this.InfoFlowPanel_Layout);
             // 
             // ButtonsFlowPanel
             // 

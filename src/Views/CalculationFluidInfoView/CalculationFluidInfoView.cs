@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoView;
 using DevExpress.XtraEditors;
@@ -86,6 +87,15 @@ namespace Garnetra.SmartClient.Business.Navigation.CalculationFluidInfoView
             errorLabel.Text = error.Split('\n')[0].Trim();
             errorLabel.Visible = error.Length > 0;
             ErrorToolTip.SetToolTip(errorLabel, error);
+        }
+
+        // The labels wrap; the bar's dock panel takes the height they need at its width.
+        private void InfoFlowPanel_Layout(object sender, LayoutEventArgs e)
+        {
+            if (Parent == null)
+                return;
+            int height = Math.Max(InfoFlowPanel.GetPreferredSize(new Size(InfoFlowPanel.Width, 0)).Height, ButtonsFlowPanel.PreferredSize.Height);
+            Parent.Parent.Height += height - Height;
         }
 
         private void ViewButton_Click(object sender, EventArgs e)
