@@ -14,6 +14,7 @@ using Garnetra.SmartClient.Foundational.Repository.Interface.Model;
 using Garnetra.SmartClient.Foundational.Simulations.Interface.Model;
 using Garnetra.SmartClient.Foundational.Simulations.Interface.Model.Settings;
 using Garnetra.SmartClient.Foundational.Simulations.Interface.Services;
+using Garnetra.SmartClient.Foundational.UI.Forms;
 using Garnetra.SmartClient.Foundational.WorkArea.Interface.Constants;
 using Garnetra.SmartClient.Foundational.WorkArea.Interface.Converters;
 using Garnetra.SmartClient.Foundational.WorkArea.Interface.Model;
@@ -180,6 +181,8 @@ namespace Garnetra.SmartClient.Foundational.WorkArea.Interface.Services
                 var version = SoftwareVersions.SoftwareVersionAsNovaVersion.ToString(2);
                 for (var i = 0; i < data.Fluids.Count; i++)
                 {
+                    if (ProgressForm.Current.Aborted)
+                        return null;
                     data.Fluids[i].Properties.FluidVersion = version;
                     Fire(WorkAreaEventTopics.UpdateRibbonProgressBar, this, new ProgressEventArgs((i + 1) * 90 / data.Fluids.Count, "Upgrading fluid " + data.Fluids[i].Properties.FluidName));
                 }

@@ -34,7 +34,7 @@ namespace Garnetra.SmartClient.Foundational.UI.Forms
         protected readonly Label TextLabel = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft };
         protected readonly ProgressBar Bar = new ProgressBar { Dock = DockStyle.Bottom, Height = 20 };
         protected readonly Button Button = new Button { Dock = DockStyle.Bottom, Height = 26 };
-        bool hideRequested;
+        bool hideRequested, inModal, disposeRequested;
 
         public ProgressDialogBase(string buttonText)
         {
@@ -78,6 +78,25 @@ namespace Garnetra.SmartClient.Foundational.UI.Forms
             if (hideRequested)
                 Close();
         }
+
+        // Mono's modal loop never ends for a form disposed inside it, so such a Dispose waits until the loop returns.
+        public new DialogResult ShowDialog(IWin32Window owner)
+        {
+            inModal = true;
+            var result = base.ShowDialog(owner);
+            inModal = false;
+            if (disposeRequested)
+                Dispose();
+            return result;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && inModal)
+                disposeRequested = true;
+            else
+                base.Dispose(disposing);
+        }
     }
 
     public class ProgressForm : ProgressDialogBase
@@ -86,9 +105,13 @@ namespace Garnetra.SmartClient.Foundational.UI.Forms
         {
             Text = "Progress";
             Button.Visible = false;
+            Current = this;
             // The handle exists from the start, so a worker thread can always marshal to it.
             CreateHandle();
         }
+
+        // The latest progress form; the upgrade service stops when it is aborted.
+        public static ProgressForm Current { get; private set; }
 
         public bool CloseOn100Progress { get; set; }
 
