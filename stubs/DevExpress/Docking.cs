@@ -214,6 +214,8 @@ namespace DevExpress.XtraBars.Docking
             if (FloatForm != null)
                 return;
             Parent?.Controls.Remove(this);
+            // A handle made while docked can keep its docked size: made anew, the panel fills the float form.
+            DestroyHandle();
             base.Dock = DockStyle.Fill;
             FloatForm = new FloatForm(this) { Location = _floatLocation, ClientSize = _floatSize };
             UpdatePadding();
