@@ -9,6 +9,8 @@ static void *(*openDisplay)(const char *);
 static int (*getInputFocus)(void *, unsigned long *, int *);
 static unsigned long (*rootWindow)(void *);
 static int (*queryPointer)(void *, unsigned long, unsigned long *, unsigned long *, int *, int *, int *, int *, unsigned int *);
+static int (*queryTree)(void *, unsigned long, unsigned long *, unsigned long *, unsigned long **, unsigned int *);
+static int (*xFree)(void *);
 static int (*queryClientIds)(void *, long, IdSpec *, long *, IdValue **);
 static int (*clientPid)(IdValue *);
 static void (*idsDestroy)(long, IdValue *);
@@ -30,6 +32,8 @@ static void *display(void)
         getInputFocus = dlsym(x, "XGetInputFocus");
         rootWindow = dlsym(x, "XDefaultRootWindow");
         queryPointer = dlsym(x, "XQueryPointer");
+        queryTree = dlsym(x, "XQueryTree");
+        xFree = dlsym(x, "XFree");
         setErrorHandler = dlsym(x, "XSetErrorHandler");
         if (r)
         {
@@ -42,11 +46,11 @@ static void *display(void)
     return dpy;
 }
 
-// The window that has the X input focus; with focus PointerRoot (no window manager) the window under the pointer
-// one level below the top (the form's own window under Mono, whose top-level X window holds it).
+// The window that has the X input focus, or with focus PointerRoot (no window manager) the window under the pointer;
+// either way one level below the top (the form's own window under Mono, whose top-level X window holds it).
 void *GetForegroundWindow(void)
 {
-    unsigned long w = 0, root, c = 0;
+    unsigned long w = 0, root, c = 0, *kids = 0;
     int i;
     unsigned int m;
     void *old;
@@ -55,6 +59,11 @@ void *GetForegroundWindow(void)
     getInputFocus(dpy, &w, &i);
     if (w == 1 && queryPointer(dpy, rootWindow(dpy), &root, &w, &i, &i, &i, &i, &m) && w)
         queryPointer(dpy, w, &root, &c, &i, &i, &i, &i, &m);
+    else if (w > 1 && queryTree(dpy, w, &root, &root, &kids, &m) && kids)
+    {
+        c = kids[0];
+        xFree(kids);
+    }
     setErrorHandler(old);
     if (c) w = c;
     return (void *)(w > 1 ? w : 0);
