@@ -105,8 +105,8 @@ namespace Garnetra.SmartClient.Foundational.Plots.Interface.Services
 
     internal class CreateSeriesForm : Form
     {
-        private readonly TextBox nameBox = new TextBox { Dock = DockStyle.Top, Name = "SeriesName" };
-        private readonly TextBox pointsBox = new TextBox { Dock = DockStyle.Fill, Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical, Name = "SeriesPoints" };
+        private readonly TextBox nameBox = new TextBox { Dock = DockStyle.Top, Name = "SeriesName", TabIndex = 0 };
+        private readonly TextBox pointsBox = new TextBox { Dock = DockStyle.Fill, Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical, Name = "SeriesPoints", TabIndex = 1 };
 
         public CreateSeriesForm()
         {
