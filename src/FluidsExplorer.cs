@@ -1277,13 +1277,17 @@ namespace Garnetra.SmartClient.Business.Navigation
                         if (currentProject.FluidCache.Count == 0)
                         {
                             GarnetraMessageBox.Show("Database doesn't contain any fluids");
+                            currentProject.Dispose();
                             return;
                         }
 
                         using (var fluidTreeSelectionForm = new FluidTreeSelectionForm(currentProject))
                         {
                             if (fluidTreeSelectionForm.ShowDialog() != DialogResult.OK)
+                            {
+                                currentProject.Dispose();
                                 return;
+                            }
 
                             var fluidsToImport = fluidTreeSelectionForm.GetSelectedNodes();
                             // Collapsed children are added before groups are flattened, as in
@@ -1341,8 +1345,10 @@ namespace Garnetra.SmartClient.Business.Navigation
                     descriptionString = "No description found on fluid";
                 }
 
-                var form = new Foundational.UI.Forms.FormattedTextXtraForm(descriptionString) { Text = "Description" };
-                form.ShowDialog();
+                using (var form = new Foundational.UI.Forms.FormattedTextXtraForm(descriptionString) { Text = "Description" })
+                {
+                    form.ShowDialog();
+                }
             }
 
             FluidsTreeList.Focus();

@@ -67,7 +67,8 @@ namespace Garnetra.SmartClient.Business.Navigation
         {
             PrepareNetworkCheck();
 
-            // Setup ProjectController
+            // Setup ProjectController, with the shell as owner of its dialogs
+            shell = ((RibbonControl)WorkItem.RootWorkItem.Items["MainRibbonControl"]).FindForm();
             projectController = new Model.ProjectController(shell,
                 simp =>
                 {
@@ -547,9 +548,11 @@ namespace Garnetra.SmartClient.Business.Navigation
                               });
             }
 
-            var childList = new MDIChildsExplorer();
-            childList.RefreshMdiChilds(activeWindows, items);
-            childList.ShowDialog(shell);
+            using (var childList = new MDIChildsExplorer())
+            {
+                childList.RefreshMdiChilds(activeWindows, items);
+                childList.ShowDialog(shell);
+            }
         }
 
         /// <summary>

@@ -22,15 +22,9 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
         public NavigationUserSettings()
         {
             SettingsLoaded += SimulationParameterUserSettings_SettingsLoaded;
-        }
-
-        /// <summary>
-        /// The finalizer saves the shared instance, so settings are written at shutdown even when
-        /// nobody calls Save.
-        /// </summary>
-        ~NavigationUserSettings()
-        {
-            Instance.Save();
+            // The shared instance is saved when the process exits, so settings are written at
+            // shutdown even when nobody calls Save.
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => Instance.Save();
         }
 
         [UserScopedSetting]
@@ -132,14 +126,14 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
                                ? storedPosition
                                : DefaultFluidExplorerPosition;
                 }
-                catch (ConfigurationException)
+                catch (ConfigurationException exception)
                 {
                     // probably because our defined class has changed from
                     // last time
+                    FixConfigurationError(exception);
                 }
 
-                // Runs only after a ConfigurationException and reads the setting again without
-                // checking it.
+                // Runs only after a ConfigurationException whose reset worked.
                 return (Point)this["FluidExplorerPosition"];
             }
             set
@@ -178,11 +172,11 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
                 var inner = resetException.InnerException as ConfigurationException;
                 // The inner exception's file name wins whenever it is set, because the outer one
                 // can be empty.
-                if ((inner != null) && (string.IsNullOrEmpty(filename) || !string.IsNullOrEmpty(inner.Filename)))
+                if ((inner != null) && !string.IsNullOrEmpty(inner.Filename))
                 {
                     filename = inner.Filename;
                 }
-                else
+                else if (string.IsNullOrEmpty(filename))
                 {
                     throw;
                 }

@@ -382,7 +382,9 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 				OverwritePrompt = false
 			};
 
-			if (sqlfileDialog.ShowDialog() == DialogResult.Cancel)
+			var dialogResult = sqlfileDialog.ShowDialog();
+			sqlfileDialog.Dispose();
+			if (dialogResult == DialogResult.Cancel)
 			{
 				return DialogResult.Cancel;
 			}
@@ -468,14 +470,20 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 		void UpdateWorkerOnDoWork(object sender, DoWorkEventArgs e)
 		{
 			Application.UseWaitCursor = true;
-			CopyFileAndRemoveReadOnly(ProjectFile, TargetFile);
-			e.Result = WorkAreaServiceClient.Service.UpgradeDatabase(new FileInfo(TargetFile));
-			// Reports cancellation only when the user aborted and no project came back; an upgrade
-			// that finished despite an abort is still kept.
-			e.Cancel = ProgressForm.Aborted && e.Result == null;
-			// Closes the modal progress form opened in OpenProject, which lets the ShowDialog call
-			// there return.
-			CloseProgressForm();
+			try
+			{
+				CopyFileAndRemoveReadOnly(ProjectFile, TargetFile);
+				e.Result = WorkAreaServiceClient.Service.UpgradeDatabase(new FileInfo(TargetFile));
+				// Reports cancellation only when the user aborted and no project came back; an
+				// upgrade that finished despite an abort is still kept.
+				e.Cancel = ProgressForm.Aborted && e.Result == null;
+			}
+			finally
+			{
+				// Closes the modal progress form opened in OpenProject, also when the copy or the
+				// upgrade fails, which lets the ShowDialog call there return.
+				CloseProgressForm();
+			}
 		}
 
 		/// <summary>

@@ -106,8 +106,8 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
                     switch (database.Status)
                     {
                         case DatabaseStatus.Found:
-                            // A fully transparent colour here, while missing entries get DarkGray.
-                            fileLabel.Appearance.ForeColor = Color.FromArgb(0, 0, 0, 0);
+                            // Black here, while missing entries get DarkGray.
+                            fileLabel.Appearance.ForeColor = Color.Black;
                             // Tag holds whether the file was found; LabelClick reads it and
                             // refuses to open missing files.
                             fileLabel.Tag = true;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -100,6 +101,35 @@ namespace Business.Navigation.Tests
             Assert.Equal("3.0", FluidDatabaseFile.Read(new FileInfo(target)).Version);
             Assert.Equal("2.0", FluidDatabaseFile.Read(new FileInfo(old)).Version);
             Assert.Equal(target, Ui.Get(() => Recent.First()));
+        }
+
+        [Fact]
+        public void Upgrade_CopyFails_ClosesProgress()
+        {
+            var old = Db("2.0", "Old.nfdb");
+            var target = Path.Combine(Path.GetDirectoryName(old), "missing", "Upgraded.nfdb");
+            Say(Yes);
+            WithDialog(() => Pc.OpenProject(old), FileDialog(target));
+            Assert.Null(Ui.Get(() => Ws.CurrentProject));
+            Assert.False(File.Exists(target));
+        }
+
+        // A name typed without ".nfdb" is checked as it will be used: the upgrade source is refused, an existing file needs consent.
+        [Theory]
+        [InlineData(true, "New database file same as the one that needs updating.")]
+        [InlineData(false, "\"Old.v2.nfdb\" already exists.")]
+        public void NewDatabaseName_CheckedWithExtension(bool upgrade, string message)
+        {
+            var old = Db("2.0", "Old.v2.nfdb");
+            var before = File.ReadAllText(old);
+            Say(upgrade ? new[] { Yes, Cancel } : new[] { Cancel });
+            WithDialog(() => { if (upgrade) Pc.OpenProject(old); else Key(Keys.Control | Keys.B); }, f =>
+            {
+                FileDialog(Path.ChangeExtension(old, null))(f);
+                All(f).OfType<Button>().First(b => b.Text == "Cancel").PerformClick();
+            });
+            Assert.StartsWith(message, Messages.Last());
+            Assert.Equal(before, File.ReadAllText(old));
         }
 
         [Fact]
@@ -410,7 +440,7 @@ namespace Business.Navigation.Tests
             Assert.Equal(new[] { "1&0", "&9", "&8", "&7", "&6", "&5", "&4", "&3", "&2", "&1" }, labels.Select(l => l.Caption));
             Assert.Equal(files.Concat(new[] { unknown }).Reverse(), labels.Select(l => l.ToolTip));
             Assert.Equal(new object[] { false, Color.DarkGray }, new object[] { labels[0].Tag, labels[0].Appearance.ForeColor });
-            Assert.All(labels.Skip(1), l => Assert.True(l.Enabled && (bool)l.Tag && l.Appearance.ForeColor.A == 0));
+            Assert.All(labels.Skip(1), l => Assert.True(l.Enabled && (bool)l.Tag && l.Appearance.ForeColor.A == 255));
             File.Delete(files[3]);
             Ui.Run(() => Fire("BeforeMRUListPopup"));
             labels = Ui.Get(() => Labels.ToList());
@@ -451,6 +481,36 @@ namespace Business.Navigation.Tests
             public Guid SimulationGuid { get; set; }
             public DateTime CreatedDate { get; set; }
             public string Description { get; set; }
+        }
+
+        [Fact]
+        public void OutputTree_ItemsWithoutSimulation_UnderTheirModule()
+        {
+            Ui.Run(() =>
+            {
+                OutputServiceClient.Service.AddOutput(new OutputContainer(ModuleGuids.DummyGuid) { WorksheetDescriptor = new WorksheetDescriptor(null) });
+                OutputServiceClient.Service.AddOutput(new OutputContainer(ModuleGuids.CharacterizationGuid) { WorksheetDescriptor = new WorksheetDescriptor(null) });
+            });
+            Assert.Equal("Characterization{Worksheet},User Output{Worksheet}", Ui.Get(() => Shape(OutputPresenter.GetOutputNodes(GroupOutputSelector.GroupByTopic).Where(n => !n.HasParent))));
+        }
+
+        [Fact]
+        public void Settings_BrokenFile_IsDeleted()
+        {
+            NavigationUserSettings.Instance.Save();
+            var path = Directory.GetFiles(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "user.config", SearchOption.AllDirectories).Single(f => f.Contains("Business.Navigation.Tests_"));
+            var saved = File.ReadAllText(path);
+            try
+            {
+                File.WriteAllText(path, "<configuration><broken");
+                var e = Assert.Throws<TargetInvocationException>(() => typeof(NavigationUserSettings).GetMethod("FixConfigurationError", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new NavigationUserSettings(), new object[] { new ConfigurationErrorsException("broken") }));
+                Assert.StartsWith("The user settings (custom unit systems, etc) has become invalid.", e.InnerException.Message);
+                Assert.False(File.Exists(path));
+            }
+            finally
+            {
+                File.WriteAllText(path, saved);
+            }
         }
 
         [Theory]

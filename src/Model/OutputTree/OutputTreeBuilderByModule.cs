@@ -83,7 +83,12 @@ namespace Garnetra.SmartClient.Business.Navigation.Model.OutputTree
             {
                 if (simulationChildren.Key == Guid.Empty)
                 {
-					parentNode = modules.First(s => s.Guid == simulationChildren.First().ModuleGuid);
+                    // Each module gets its own items.
+                    foreach (var moduleChildren in simulationChildren.GroupBy(s => s.ModuleGuid))
+                    {
+                        this._outputTreeBuilderHelper.FillNodeWithChildren(modules.First(s => s.Guid == moduleChildren.Key), moduleChildren);
+                    }
+                    continue;
                 }
                 else
                 {

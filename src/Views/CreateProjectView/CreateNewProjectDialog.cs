@@ -39,7 +39,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CreateProjectView
                 // Appends ".nfdb" when the chosen name has another extension or none, e.g.
                 // "C:\Data\Field.db" becomes "C:\Data\Field.db.nfdb".
                 var filePath = Path.Combine(Path.GetDirectoryName(saveFileDialog.FileName),
-                    Path.GetFileName(saveFileDialog.FileName) + (Path.GetExtension(saveFileDialog.FileName) == ".nfdb" ? "" : ".nfdb"));
+                    Path.GetFileName(saveFileDialog.FileName) + (string.Equals(Path.GetExtension(saveFileDialog.FileName), ".nfdb", StringComparison.OrdinalIgnoreCase) ? "" : ".nfdb"));
                 // Remembered for the next dialog opened in this session.
                 databasePath = Path.GetDirectoryName(filePath);
                 FileName = filePath;
@@ -58,9 +58,9 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CreateProjectView
         private static void SaveFileDialogFileOk(object sender, System.ComponentModel.CancelEventArgs e)
         {
             var saveFileDialog = sender as SaveFileDialog;
-            var fileInfo = new FileInfo(saveFileDialog.FileName);
-            // The compare is an exact string match on the path, before any ".nfdb" is appended.
-            if (saveFileDialog.FileName == FileNotAllowed)
+            var fileInfo = new FileInfo(saveFileDialog.FileName + (string.Equals(Path.GetExtension(saveFileDialog.FileName), ".nfdb", StringComparison.OrdinalIgnoreCase) ? "" : ".nfdb"));
+            // The compare ignores case and sees the path as it will be used, with ".nfdb" appended.
+            if (string.Equals(fileInfo.FullName, FileNotAllowed, StringComparison.OrdinalIgnoreCase))
             {
                 GarnetraMessageBox.Show(string.Format("New database file same as the one that needs updating.{0}Cannot proceed.", Environment.NewLine));
                 // Cancelling in FileOk keeps the dialog open so the user can pick another file.
@@ -78,18 +78,21 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CreateProjectView
 
         internal static DialogResult ShowDialog(string defaultPath = null, string defaultFilename = null)
         {
+            // This variant has no not-allowed file; overwriting is confirmed in SaveFileDialogFileOk,
+            // which sees the name with ".nfdb" appended.
+            FileNotAllowed = null;
             var saveFileDialog = new SaveFileDialog();
+            saveFileDialog.FileOk += SaveFileDialogFileOk;
             saveFileDialog.Title = "Enter filename and location of the new PVTsim Nova Database";
             saveFileDialog.Filter = "PVTsim Database File (*.nfdb)|*.nfdb";
             saveFileDialog.InitialDirectory = databasePath;
-            // This variant has no not-allowed file, so the standard overwrite prompt is enough.
-            saveFileDialog.OverwritePrompt = true;
+            saveFileDialog.OverwritePrompt = false;
             if (!string.IsNullOrEmpty(defaultFilename)) saveFileDialog.FileName = defaultFilename;
             if (!string.IsNullOrEmpty(defaultPath)) saveFileDialog.InitialDirectory = defaultPath;
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
                 var filePath = Path.Combine(Path.GetDirectoryName(saveFileDialog.FileName),
-                    Path.GetFileName(saveFileDialog.FileName) + (Path.GetExtension(saveFileDialog.FileName) == ".nfdb" ? "" : ".nfdb"));
+                    Path.GetFileName(saveFileDialog.FileName) + (string.Equals(Path.GetExtension(saveFileDialog.FileName), ".nfdb", StringComparison.OrdinalIgnoreCase) ? "" : ".nfdb"));
                 databasePath = Path.GetDirectoryName(filePath);
                 FileName = filePath;
                 ProjectName = Path.GetFileNameWithoutExtension(FileName);
