@@ -613,9 +613,9 @@ namespace Garnetra.SmartClient.Business.Navigation
         //sends event back to form as event for ESC is not active, layoutControl loses focus
         private void Buttons_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // 27 is the Escape character. Escape is caught here because it does not reach
-            // ProcessCmdKey while a button inside the layout control has focus.
-            if (e.KeyChar == 27)
+            // Escape is caught here because it does not reach ProcessCmdKey while a button inside
+            // the layout control has focus.
+            if (e.KeyChar == (char)Keys.Escape)
             {
                 _presenter.HideFluidExplorer();
                 e.Handled = false;

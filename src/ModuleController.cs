@@ -251,8 +251,8 @@ namespace Garnetra.SmartClient.Business.Navigation
             ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.X | Keys.Shift | Keys.Control, ShowOutputExplorer);
             // Both plain and Shift variants are registered so the window list opens with or
             // without Shift held.
-            ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.LButton | Keys.Back | Keys.Control, ShowMdiChildsExplorer);
-            ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.LButton | Keys.Back | Keys.Shift | Keys.Control, ShowMdiChildsExplorer);
+            ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.Tab | Keys.Control, ShowMdiChildsExplorer);
+            ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.Tab | Keys.Shift | Keys.Control, ShowMdiChildsExplorer);
             ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.D | Keys.Control, ShowFluidExplorer);
 
             fluidExplorerView = WorkItem.Items.AddNew<FluidsExplorer>("FluidExplorer");
