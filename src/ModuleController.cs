@@ -8,6 +8,7 @@ using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Garnetra.GenericPvtPack.DataStructures.Pure;
+using Garnetra.SmartClient.Business.Navigation.Constants;
 using Garnetra.SmartClient.Business.Navigation.Model;
 using Garnetra.SmartClient.Business.Navigation.Views.CreateProjectView;
 using Garnetra.SmartClient.Business.Navigation.Views.MDIChildsExplorer;
@@ -116,7 +117,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             barButtonItemOpenDatabase.Caption + " (Ctrl + O)",
             barButtonItemOpenDatabase.Description);
             WorkItem.UIExtensionSites["ApplicationMenu"].Add(barButtonItemOpenDatabase);
-            WorkItem.Commands["OpenProject"].AddInvoker(barButtonItemOpenDatabase, "ItemClick");
+            WorkItem.Commands[CommandNames.OpenProject].AddInvoker(barButtonItemOpenDatabase, "ItemClick");
             ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.O | Keys.Control, () => OnOpenProject(this, EventArgs.Empty));
 
             barButtonItemNewProject = new BarButtonItem
@@ -132,7 +133,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             barButtonItemNewProject.Caption + " (Ctrl + B)",
             barButtonItemNewProject.Description);
             WorkItem.UIExtensionSites["ApplicationMenu"].Add(barButtonItemNewProject);
-            WorkItem.Commands["CreateNewProject"].AddInvoker(barButtonItemNewProject, "ItemClick");
+            WorkItem.Commands[CommandNames.CreateNewProject].AddInvoker(barButtonItemNewProject, "ItemClick");
             ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.B | Keys.Control, CreateNewProject);
 
             var newPlotButon = new BarButtonItem
@@ -146,7 +147,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                                    };
             newPlotButon.SetSuperTip(newPlotButon.Caption, newPlotButon.Description);
             var barButtonItemLink = WorkItem.UIExtensionSites["ApplicationMenu"].Add(newPlotButon);
-            WorkItem.Commands["CreateNewPlot"].AddInvoker(newPlotButon, "ItemClick");
+            WorkItem.Commands[CommandNames.CreateNewPlot].AddInvoker(newPlotButon, "ItemClick");
             barButtonItemLink.Links[0].BeginGroup = true;
 
 
@@ -160,7 +161,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                                     };
             openExcelFile.SetSuperTip(openExcelFile.Caption, openExcelFile.Description);
             WorkItem.UIExtensionSites["ApplicationMenu"].Add(openExcelFile);
-            WorkItem.Commands["OpenExcelFiel"].AddInvoker(openExcelFile, "ItemClick");
+            WorkItem.Commands[CommandNames.OpenExcelFile].AddInvoker(openExcelFile, "ItemClick");
 
                         var openNewWorksheet = new BarButtonItem
                                        {
@@ -172,7 +173,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                                        };
             openNewWorksheet.SetSuperTip(openNewWorksheet.Caption, openNewWorksheet.Description);
             WorkItem.UIExtensionSites["ApplicationMenu"].Add(openNewWorksheet);
-            WorkItem.Commands["OpenWorksheet"].AddInvoker(openNewWorksheet, "ItemClick");
+            WorkItem.Commands[CommandNames.OpenWorksheet].AddInvoker(openNewWorksheet, "ItemClick");
 
             var openTextfile = new BarButtonItem
                                    {
@@ -184,7 +185,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                                    };
             openTextfile.SetSuperTip(openTextfile.Caption, openTextfile.Description);
             WorkItem.UIExtensionSites["ApplicationMenu"].Add(openTextfile);
-            WorkItem.Commands["OpenTextfile"].AddInvoker(openTextfile, "ItemClick");
+            WorkItem.Commands[CommandNames.OpenTextfile].AddInvoker(openTextfile, "ItemClick");
 
             var exit = new BarButtonItem
                            {
@@ -198,7 +199,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                            };
             exit.SetSuperTip(exit.Caption, exit.Description);
             var barExit = WorkItem.UIExtensionSites["ApplicationMenu"].Add(exit);
-            WorkItem.Commands["ExitPVTsim"].AddInvoker(exit, "ItemClick");
+            WorkItem.Commands[CommandNames.ExitPVTsim].AddInvoker(exit, "ItemClick");
             barExit.Links[0].BeginGroup = true;
 
             ShortCutHelperServiceClient.Service.RegisterShortcut(Keys.A | Keys.Shift | Keys.Control, AddCharToDatabase);
@@ -325,7 +326,7 @@ namespace Garnetra.SmartClient.Business.Navigation
 
         #region Event reciever methods
 
-        [CommandHandler("OpenProject")]
+        [CommandHandler(CommandNames.OpenProject)]
         public void OnOpenProject(object sender, EventArgs e)
         {
             if (CheckForOpenWindows("Please close all open menus before opening another database."))
@@ -397,13 +398,13 @@ namespace Garnetra.SmartClient.Business.Navigation
             return progressForm;
         }
 
-        [CommandHandler("CreateNewProject")]
+        [CommandHandler(CommandNames.CreateNewProject)]
         public void OnCreateNewProject(object sender, EventArgs e)
         {
             CreateNewProject();
         }
 
-        [CommandHandler("CreateNewPlot")]
+        [CommandHandler(CommandNames.CreateNewPlot)]
         public void OnCreateNewPlot(object sender, EventArgs e)
         {
             IDynamicPlotSeries dynamicPlotSeries;
@@ -428,7 +429,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             OutputServiceClient.Service.AddOutput(outputContainer);
         }
 
-        [CommandHandler("OpenExcelFiel")]
+        [CommandHandler(CommandNames.OpenExcelFile)]
         public void OnOpenExcelFile(object sender, EventArgs e)
         {
             var openDlg = new OpenFileDialog { Title = "Select Excel File", Filter = "Excel Files (*.xlsx, *.xls)|*.xlsx;*.xls|All Files (*.*)|*.*" };
@@ -440,13 +441,13 @@ namespace Garnetra.SmartClient.Business.Navigation
             OpenExcelFile(openDlg.FileName);
         }
 
-        [CommandHandler("OpenWorksheet")]
+        [CommandHandler(CommandNames.OpenWorksheet)]
         public void OnOpenWorksheet(object sender, EventArgs e)
         {
             OpenExcelFile(string.Empty);
         }
 
-        [CommandHandler("OpenTextfile")]
+        [CommandHandler(CommandNames.OpenTextfile)]
         public void OnOpenTextfile(object sender, EventArgs e)
         {
             var openDlg = new OpenFileDialog { Title = "Select Text File" };
@@ -458,7 +459,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             OpenTextfile(openDlg.FileName);
         }
 
-        [CommandHandler("ExitPVTsim")]
+        [CommandHandler(CommandNames.ExitPVTsim)]
         public void OnExitPVTsim(object sender, EventArgs e)
         {
             var mainRibbonControl = (RibbonControl)WorkItem.RootWorkItem.Items["MainRibbonControl"];
@@ -469,7 +470,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             }
         }
 
-        [CommandHandler("ShowFluidExplorer")]
+        [CommandHandler(CommandNames.ShowFluidExplorer)]
         public void OnShowFluidExplorer(object sender, EventArgs e)
         {
             ShowFluidExplorer();
