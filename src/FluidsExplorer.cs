@@ -81,7 +81,7 @@ namespace Garnetra.SmartClient.Business.Navigation
         /// Time of the previous mouse press. FluidsTreeList_MouseDown uses it to tell a fresh click
         /// from the second press of a quick double click.
         /// </summary>
-        private DateTime _before = DateTime.Now;
+        private DateTime _lastMouseDown = DateTime.Now;
 
         public FluidsExplorer()
         {
@@ -317,8 +317,8 @@ namespace Garnetra.SmartClient.Business.Navigation
             FluidsTreeList.ContextMenuStrip = contextMenuStrip1;
 
             DateTime after = DateTime.Now;
-            TimeSpan ts = after - _before;
-            _before = after;
+            TimeSpan ts = after - _lastMouseDown;
+            _lastMouseDown = after;
 
             // Only a press more than 500 ms after the previous one re-focuses and refreshes. The
             // second press of a double click falls inside that window, so the node hit by the
@@ -480,32 +480,32 @@ namespace Garnetra.SmartClient.Business.Navigation
 
             // True when a temporary fluid is among the selected nodes themselves. Temporary fluids
             // further down the tree are not counted here.
-            var anyTemporients = selectedNodes.Any(s => s is IFluidNode && ((IFluidNode)s).TemporaryFluid);
+            var anyTemporarySelected = selectedNodes.Any(s => s is IFluidNode && ((IFluidNode)s).TemporaryFluid);
 
             var anyGroupNodes = selectedNodes.Any(s => s is IGroupNode);
             // A null entry means a selected tree row that has no matching node. Every button that
             // acts on the selection stays disabled while one is present.
-            var anyGroupNodesNull = selectedNodes.Any(s => s == null);
+            var anyNullNodes = selectedNodes.Any(s => s == null);
 
             // Delete Temp and Save All Temp depend on temporary fluids anywhere in the tree, not
             // on the selection.
             var anyTempFluids = GetTemporaryNodesInSelectionContext().Count > 0;
 
-            SaveTemporaryButton.Enabled = (anySelect && !anyGroupNodes && anyTemporients && !anyGroupNodesNull);
+            SaveTemporaryButton.Enabled = (anySelect && !anyGroupNodes && anyTemporarySelected && !anyNullNodes);
 
             deleteTemporaryButton.Enabled = anyTempFluids;
             SaveAllTempButton.Enabled = anyTempFluids;
 
             // Duplicate is allowed for any set of fluids, or for exactly one group. A group mixed
             // with other nodes disables it.
-            DuplicateSimpleButton.Enabled = anySelect && !anyGroupNodes && !anyGroupNodesNull || singleSelect && anyGroupNodes;
-            DeleteSimpleButton.Enabled = anySelect && !anyGroupNodesNull;
-            EditSimpleButton.Enabled = singleSelect && !anyGroupNodes && !anyGroupNodesNull;
-            ViewSimpleButton.Enabled = anySelect && !anyGroupNodes && !anyGroupNodesNull;
+            DuplicateSimpleButton.Enabled = anySelect && !anyGroupNodes && !anyNullNodes || singleSelect && anyGroupNodes;
+            DeleteSimpleButton.Enabled = anySelect && !anyNullNodes;
+            EditSimpleButton.Enabled = singleSelect && !anyGroupNodes && !anyNullNodes;
+            ViewSimpleButton.Enabled = anySelect && !anyGroupNodes && !anyNullNodes;
             ImportSimpleButton.Enabled = FluidsTreeList.Nodes.Count > 0;
             // Export is refused while any selected fluid is temporary.
-            ExportSimpleButton.Enabled = anySelect && !anyTemporients && !anyGroupNodesNull;
-            historyButton.Enabled = singleSelect && !anyGroupNodes && !anyGroupNodesNull;
+            ExportSimpleButton.Enabled = anySelect && !anyTemporarySelected && !anyNullNodes;
+            historyButton.Enabled = singleSelect && !anyGroupNodes && !anyNullNodes;
 
             // Dragging is enabled only for a single selection. DragAllowed and DropAllowed still
             // check the selection list for multi-node cases.
@@ -514,7 +514,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             // button keeps its last caption.
             if (SaveTemporaryButton.Enabled)
             {
-                if (anyTemporients)
+                if (anyTemporarySelected)
                 {
                     SaveTemporaryButton.Text = "&Save Temp";
                     SaveTemporaryButton.ToolTip =
@@ -559,41 +559,39 @@ namespace Garnetra.SmartClient.Business.Navigation
         /// </summary>
         private List<IBasicNode> GetTemporaryNodesInSelectionContext()
         {
-            var nodesVarGuid = new List<IBasicNode>();
+            var temporaryNodes = new List<IBasicNode>();
             foreach (TreeListNode node in FluidsTreeList.Nodes)
             {
-                IEnumerable<IBasicNode> nodesGuid = GetTemporaryNodesInSelectionContext(node);
-                nodesVarGuid.AddRange(nodesGuid);
+                temporaryNodes.AddRange(GetTemporaryNodesInSelectionContext(node));
             }
-            return nodesVarGuid;
+            return temporaryNodes;
         }
 
         /// <summary>
         /// Children are collected before the node itself, so a temporary parent comes after its
         /// temporary children in the list. A null node gives an empty list.
         /// </summary>
-        private IEnumerable<IBasicNode> GetTemporaryNodesInSelectionContext(TreeListNode node1)
+        private IEnumerable<IBasicNode> GetTemporaryNodesInSelectionContext(TreeListNode node)
         {
-            var nodesVarGuid = new List<IBasicNode>();
-            if (node1 == null) return nodesVarGuid;
+            var temporaryNodes = new List<IBasicNode>();
+            if (node == null) return temporaryNodes;
 
-            IFluidNode fluid = FluidsTreeList.GetFluidNodeFromTreeListNode(node1);
+            IFluidNode fluid = FluidsTreeList.GetFluidNodeFromTreeListNode(node);
 
-            if (node1.HasChildren)
+            if (node.HasChildren)
             {
-                foreach (TreeListNode node in node1.Nodes)
+                foreach (TreeListNode childNode in node.Nodes)
                 {
-                    IEnumerable<IBasicNode> nodesGuid = GetTemporaryNodesInSelectionContext(node);
-                    nodesVarGuid.AddRange(nodesGuid);
+                    temporaryNodes.AddRange(GetTemporaryNodesInSelectionContext(childNode));
                 }
             }
 
             if (fluid != null && fluid.TemporaryFluid)
             {
-                nodesVarGuid.Add(FluidsTreeList.GetBasicNodeFromTreeListNode(node1));
+                temporaryNodes.Add(FluidsTreeList.GetBasicNodeFromTreeListNode(node));
             }
 
-            return nodesVarGuid;
+            return temporaryNodes;
         }
 
         private void FluidsTreeList_KeyDown(object sender, KeyEventArgs e)
@@ -675,7 +673,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             string message;
             //ask for delete confirmation
             var result = DialogResult.OK;
-            var saveFluidsInFLExplorerIfmessageShowForGroupNodes = false;
+            var warningShown = false;
             var whatToDelete = temporariesOnly ? "temporary" : "highlighted";
 
             if (_presenter.AnySimulationsRunning())
@@ -695,7 +693,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                     message = "The fluids to be deleted contains the currently selected one. It will no longer be selected after deleting it. Select a new fluid composition after this action";
                 }
                 result = GarnetraMessageBox.Show(message, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
-                saveFluidsInFLExplorerIfmessageShowForGroupNodes = true;
+                warningShown = true;
             }
             if (result == DialogResult.Cancel)
                 return;
@@ -704,7 +702,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             {
                 if (GarnetraMessageBox.Show("All fluids belonging to the selected Common EoS will be deleted. Do you want to continue?", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, _deleteAllNodesInGroupNeverShowAgainGuid) == DialogResult.Cancel) 
                     return;
-                saveFluidsInFLExplorerIfmessageShowForGroupNodes = true;
+                warningShown = true;
             }
 
             // When only temporaries are being deleted, the warning about temporaries becoming
@@ -720,14 +718,14 @@ namespace Garnetra.SmartClient.Business.Navigation
                         "Deleting the selected fluids will make some temporary child fluids permanent. Do you want to continue?",
                         MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, _deleteMakesTempPermanentNeverShowAgainGuid) == DialogResult.Cancel) 
                         return;
-                    saveFluidsInFLExplorerIfmessageShowForGroupNodes = true;
+                    warningShown = true;
                 }
             }
 
             // Example: two nodes with temporariesOnly set give "The temporary fluids will be
             // deleted."
             message = "The " + whatToDelete + " fluid" + (fluidsToDelete.Count == 1 ? "" : "s") + " will be deleted. Do you want to continue?";
-            if (saveFluidsInFLExplorerIfmessageShowForGroupNodes || GarnetraMessageBox.Show(message,
+            if (warningShown || GarnetraMessageBox.Show(message,
                 MessageBoxButtons.YesNo,
                 MessageBoxIcon.Question,
                 MessageBoxDefaultButton.Button2) == DialogResult.Yes)

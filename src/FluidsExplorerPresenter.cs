@@ -173,28 +173,28 @@ namespace Garnetra.SmartClient.Business.Navigation
             fluidsToTest.AddRange(sourceNodes.Select(s => { return s.Guid; }));
 
             IFluidBaseSimulation simulation = SimulationServiceClient.Service.CreateFluidBaseSimulation();
-            IMultiFluidParameters Parameters = simulation.CreateNewParameters(Foundational.Simulations.Interface.Model.Parameters.Enumerations.MixOption.MixFluids);
+            IMultiFluidParameters parameters = simulation.CreateNewParameters(Foundational.Simulations.Interface.Model.Parameters.Enumerations.MixOption.MixFluids);
             for (int i = 0; i < fluidsToTest.Count; i++)
             {
                 // Reuse slots the new parameters may already hold and append the rest, so
                 // SelectedFluids ends up with one entry per tested fluid at the same index.
-                if (Parameters.SelectedFluids.Count <= i)
+                if (parameters.SelectedFluids.Count <= i)
                 {
-                    Parameters.SelectedFluids.Add(new FluidAmountDataPointBase() { FluidGuid = fluidsToTest[i] });
+                    parameters.SelectedFluids.Add(new FluidAmountDataPointBase() { FluidGuid = fluidsToTest[i] });
                 }
                 else
                 {
-                    Parameters.SelectedFluids[i] = new FluidAmountDataPointBase() { FluidGuid = fluidsToTest[i] }; 
+                    parameters.SelectedFluids[i] = new FluidAmountDataPointBase() { FluidGuid = fluidsToTest[i] }; 
                 }
             }
             
-            simulation.Execute(Parameters);
+            simulation.Execute(parameters);
 
             // Only the first fluid reporting an error is kept; the result is true when no fluid
             // reported an error text.
-            for (int i = 0; i < Parameters.SelectedFluids.Count; i++)
+            for (int i = 0; i < parameters.SelectedFluids.Count; i++)
             {
-                FluidAmountDataPointBase singleFluid = Parameters.GetDataPoint(i);
+                FluidAmountDataPointBase singleFluid = parameters.GetDataPoint(i);
 
                 if (singleFluid.HasFortranError)
                 {

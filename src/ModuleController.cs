@@ -71,9 +71,9 @@ namespace Garnetra.SmartClient.Business.Navigation
             // Setup ProjectController, with the shell as owner of its dialogs
             shell = ((RibbonControl)WorkItem.RootWorkItem.Items["MainRibbonControl"]).FindForm();
             projectController = new Model.ProjectController(shell,
-                simp =>
+                autoLoadFirstProject =>
                 {
-                    SetupRecentlyOpenedDatabases(simp);
+                    SetupRecentlyOpenedDatabases(autoLoadFirstProject);
                 },
                 CreateProgressForm,
                 CloseProgressForm);
@@ -806,31 +806,31 @@ namespace Garnetra.SmartClient.Business.Navigation
             {
                 var version = SoftwareVersions.SoftwareVersionAsNovaVersion;
                 string shortVersion = string.Format("{0}.{1}", version.Major, version.Minor);
-                string bit;
+                string title;
                 if(Environment.Is64BitProcess )
                 {
-                    bit= string.Format("{0} {1} ({2})", "PVTsim Nova", shortVersion, "64 Bit");
+                    title= string.Format("{0} {1} ({2})", "PVTsim Nova", shortVersion, "64 Bit");
                 }
                 else
                 {
-                    bit= string.Format("{0} {1} ({2})", "PVTsim Nova", shortVersion, "32 Bit");
+                    title= string.Format("{0} {1} ({2})", "PVTsim Nova", shortVersion, "32 Bit");
                 }
 
                 if (WorkAreaServiceClient.Service.CurrentProject == null)
                 {
-                    shell.Text = string.Format("{0} - Database: No active database", bit);
+                    shell.Text = string.Format("{0} - Database: No active database", title);
                 }
                 else
                 {
                     if (WorkAreaServiceClient.Service.CurrentProject.GetDatabase().OpenedAsReadOnly)
                     {
                         ReadOnlyDatabaseAction();
-                        shell.Text = string.Format("{0} - Database: {1} [Read-Only]",bit,
+                        shell.Text = string.Format("{0} - Database: {1} [Read-Only]",title,
                             WorkAreaServiceClient.Service.CurrentProject.DatabaseFileInfo.FullName);
                     }
                     else
                     {
-                        shell.Text = string.Format("{0} - Database: {1}", bit,
+                        shell.Text = string.Format("{0} - Database: {1}", title,
                             WorkAreaServiceClient.Service.CurrentProject.DatabaseFileInfo.FullName);
                     }
                 }

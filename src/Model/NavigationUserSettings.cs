@@ -21,7 +21,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 
         public NavigationUserSettings()
         {
-            SettingsLoaded += SimulationParameterUserSettings_SettingsLoaded;
+            SettingsLoaded += NavigationUserSettings_SettingsLoaded;
             // The shared instance is saved when the process exits, so settings are written at
             // shutdown even when nobody calls Save.
             AppDomain.CurrentDomain.ProcessExit += (sender, args) => Instance.Save();
@@ -142,12 +142,12 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
             }
         }
 
-        private void SimulationParameterUserSettings_SettingsLoaded(object sender, SettingsLoadedEventArgs e)
+        private void NavigationUserSettings_SettingsLoaded(object sender, SettingsLoadedEventArgs e)
         {
             // A missing recent-database list counts as a fresh settings file, so values are
             // upgraded from the previous settings version, once: under Mono the reset below
             // reloads the settings and would raise this event again without end.
-            SettingsLoaded -= SimulationParameterUserSettings_SettingsLoaded;
+            SettingsLoaded -= NavigationUserSettings_SettingsLoaded;
             if (this["RecentlyOpenedDatabases"] == null)
             {
                 Upgrade();

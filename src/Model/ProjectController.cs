@@ -222,20 +222,20 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 			const int tries = 100;
 			for (var i = 0; i < tries; i++)
 			{
-				var number = projectFilename;
+				var numberedName = projectFilename;
 				if (endsWithSuffix)
 				{
-					number += string.Format("_{0}.nfdb", i + 1);
+					numberedName += string.Format("_{0}.nfdb", i + 1);
 				}
 				else
 				{
-					number += string.Format("{0}_{1}.nfdb", suffix, i + 1);
+					numberedName += string.Format("{0}_{1}.nfdb", suffix, i + 1);
 				}
 
-				var file = Path.Combine(projectDirectory, number);
+				var file = Path.Combine(projectDirectory, numberedName);
 				if (!File.Exists(file))
 				{
-					return number;
+					return numberedName;
 				}
 			}
 
@@ -278,8 +278,8 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 
 			// Read-only databases cannot keep edits, so the user is offered an export of all
 			// fluids before closing.
-			var yes = WorkAreaServiceClient.Service.CurrentProject.GetDatabase().OpenedAsReadOnly ? DialogResult.Yes : DialogResult.No;
-			if (yes == DialogResult.Yes)
+			var answer = WorkAreaServiceClient.Service.CurrentProject.GetDatabase().OpenedAsReadOnly ? DialogResult.Yes : DialogResult.No;
+			if (answer == DialogResult.Yes)
 			{
 				if (WorkAreaServiceClient.Service.CurrentProject.ChangesToReadOnly
 				    || WorkAreaServiceClient.Service.CurrentProject.FluidCache != null && WorkAreaServiceClient.Service.CurrentProject.FluidCache.GetFluidList().Any(s => s.TemporaryFluid))
@@ -318,27 +318,27 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 			{
 				// Yes here means no temporary fluids exist, so the close can go ahead without
 				// asking.
-				yes = WorkAreaServiceClient.Service.CurrentProject.FluidCache != null && WorkAreaServiceClient.Service.CurrentProject.FluidCache.GetFluidList().Any(s => s.TemporaryFluid)
+				answer = WorkAreaServiceClient.Service.CurrentProject.FluidCache != null && WorkAreaServiceClient.Service.CurrentProject.FluidCache.GetFluidList().Any(s => s.TemporaryFluid)
 					? DialogResult.No
 					: DialogResult.Yes;
-				if (yes == DialogResult.No)
+				if (answer == DialogResult.No)
 				{
 					if (formClosing)
 					{
 						// When the application is exiting, an accepted prompt becomes OK instead
 						// of Yes; only No is treated as a refusal.
-						yes = GarnetraMessageBox.Show("The currently selected database contains temporary fluids, which will be removed upon exit.\nDo you still want to exit PVTsim Nova?", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes
+						answer = GarnetraMessageBox.Show("The currently selected database contains temporary fluids, which will be removed upon exit.\nDo you still want to exit PVTsim Nova?", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes
 							? DialogResult.OK
 							: DialogResult.No;
 					}
 					else
 					{
-						yes = GarnetraMessageBox.Show("The currently selected database contains temporary fluids, which will be removed when shifting to another database.\nDo you still want to shift database?", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+						answer = GarnetraMessageBox.Show("The currently selected database contains temporary fluids, which will be removed when shifting to another database.\nDo you still want to shift database?", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 					}
 				}
 			}
 
-			if (yes == DialogResult.No) { return DialogResult.No; }
+			if (answer == DialogResult.No) { return DialogResult.No; }
 
 			// During form closing the project is left open.
 			if (!formClosing)
@@ -346,7 +346,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 				CloseProject(WorkAreaServiceClient.Service.CurrentProject);
 			}
 
-			return yes;
+			return answer;
 		}
 
 		public FileInfo GetDemodatabaseFileInfo()

@@ -62,12 +62,12 @@ namespace Garnetra.SmartClient.Business.Navigation.Model.OutputTree
                 s => s.Guid, s => s);
 
 			// add simulations to modules
-			foreach (var simulationNode in simulationItems)
+			foreach (var simulationItem in simulationItems)
 			{
 				// Runs are added in CreatedDate order, so each module lists its simulation
 				// children oldest first; the lookup uses the item Id as the node key.
-				var module = modules.First(s => s.Guid == simulationNode.ModuleGuid);
-				module.AddChild(simulationNodeMap[simulationNode.Id]);
+				var module = modules.First(s => s.Guid == simulationItem.ModuleGuid);
+				module.AddChild(simulationNodeMap[simulationItem.Id]);
 			}
 
             // Attach output Items to the proper Node:
