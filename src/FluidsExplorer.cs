@@ -1338,7 +1338,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             if (fluidNode.Fluid != null)
             {
                 var descriptionString = fluidNode.Fluid.Properties.FluidDescriptionText;
-                if (string.IsNullOrEmpty(descriptionString) == true)
+                if (string.IsNullOrEmpty(descriptionString))
                 {
                     descriptionString = "No description found on fluid";
                 }
@@ -1440,7 +1440,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                 break;
             }
             if (result) return true;
-            GarnetraMessageBox.Show(string.Format("Fluids not supported by this Nova version found"));
+            GarnetraMessageBox.Show("Fluids not supported by this Nova version found");
             return false;
         }
     }

@@ -169,8 +169,8 @@ namespace Garnetra.SmartClient.Business.Navigation
             // Tests the target group's existing children together with the dragged fluids, in that
             // order, as one mix.
             List<Guid> fluidsToTest = new List<Guid>();
-            fluidsToTest.AddRange(targetNode.ChildNodes.Select(s => { return s.Guid; }));
-            fluidsToTest.AddRange(sourceNodes.Select(s => { return s.Guid; }));
+            fluidsToTest.AddRange(targetNode.ChildNodes.Select(s => s.Guid));
+            fluidsToTest.AddRange(sourceNodes.Select(s => s.Guid));
 
             IFluidBaseSimulation simulation = SimulationServiceClient.Service.CreateFluidBaseSimulation();
             IMultiFluidParameters parameters = simulation.CreateNewParameters(Foundational.Simulations.Interface.Model.Parameters.Enumerations.MixOption.MixFluids);
@@ -220,7 +220,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                 // The lumping info comes from the target fluid, and the EoS guids from all of the
                 // target's siblings, the target included.
                 parameters.CommonEosInfo = FluidServiceClient.Service.CreateCommonEoSLumpingInfo(WorkAreaServiceClient.Service.CurrentFluidCache.GetFluid(targetNode.Guid).CommonEoSInfo);
-                parameters.CommonEoSGuids = targetNode.ParentNode.ChildNodes.Select(node => { return node.Guid; }).ToList();
+                parameters.CommonEoSGuids = targetNode.ParentNode.ChildNodes.Select(node => node.Guid).ToList();
                 parameters.SetFluid(fluidUiToAdd);
                 
                 // Validation errors stop the add before the simulation runs; only the first error

@@ -638,8 +638,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                 return;
             }
 
-            int cnt = WorkAreaServiceClient.Service.CurrentProject.FluidCache.Count;
-            if (cnt == 0)
+            if (WorkAreaServiceClient.Service.CurrentProject.FluidCache.Count == 0)
             {
                 GarnetraMessageBox.Show("No fluids in database '" + WorkAreaServiceClient.Service.CurrentProject.DatabaseFileInfo.FullName + "'." + Environment.NewLine + "Please go to the Fluid Management tab on the ribbon and use one of the New Fluid options.");
                 return;
@@ -901,8 +900,7 @@ namespace Garnetra.SmartClient.Business.Navigation
                 return;
             }
 
-            var outputService = OutputServiceClient.Service;
-            outputService.AddOutput(new OutputContainer(ModuleGuids.DummyGuid)
+            OutputServiceClient.Service.AddOutput(new OutputContainer(ModuleGuids.DummyGuid)
             {
                 WorksheetDescriptor =
                                 new WorksheetDescriptor(bytes) { Caption = Path.GetFileNameWithoutExtension(filename), FileName = filename }
@@ -918,8 +916,7 @@ namespace Garnetra.SmartClient.Business.Navigation
             exportResult.FileName = fileName;
             exportResult.Text = File.ReadAllText(fileName);
 
-            var outputService = OutputServiceClient.Service;
-            outputService.AddOutput(new OutputContainer(ModuleGuids.DummyGuid)
+            OutputServiceClient.Service.AddOutput(new OutputContainer(ModuleGuids.DummyGuid)
             {
                 ExportDescriptors =
                                 new[] { new ExportDescriptor(exportResult, null, null, null) }

@@ -105,8 +105,7 @@ namespace Garnetra.SmartClient.Business.Navigation
 
         public MergePlotsResult MergePlots(Guid sourceCacheId, Guid sourcePlotId, Guid targetCacheGuid, Guid targetPlotId)
         {
-            MergePlotsResult response = OutputServiceClient.Service.MergePlots(sourceCacheId, sourcePlotId, targetCacheGuid, targetPlotId);
-            return response;
+            return OutputServiceClient.Service.MergePlots(sourceCacheId, sourcePlotId, targetCacheGuid, targetPlotId);
         }
 
         public void CloseActiveOutputForm()

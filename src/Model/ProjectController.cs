@@ -88,7 +88,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 				{
 					case DatabaseStatus.Exception:
 						// Rethrown so the catch below reports the file as corrupted.
-						throw (databaseInformation.Exception);
+						throw databaseInformation.Exception;
 					case DatabaseStatus.Locked:
 						GarnetraMessageBox.Show(DatabaseStrings.StatusDatabaseLocked(ProjectFile.FullName) + "\nPlease try again later.", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 						return;
@@ -503,7 +503,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
 				DeleteTargetFile();
 				// Rethrowing here escapes the try/catch in OpenProject, because that method has
 				// already returned.
-				throw (e.Error);
+				throw e.Error;
 			}
 
 			var project = e.Result as IProject;

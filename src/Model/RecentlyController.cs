@@ -222,8 +222,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Model
         void HandleResult(Result result)
         {
             var database = Databases.Single(x => x.Database == result.Label.ToolTip);
-            int index = Databases.IndexOf(database);
-            Databases[index].Status = result.Status;
+            database.Status = result.Status;
             RebuildMenu(Databases, false);
             result.Label.Refresh();
         }

@@ -73,7 +73,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Model.OutputTree
             // Attach output Items to the proper Node:
             // either the module if they have no simulation guid
             // or their respective simulation node
-            var nonOutputItems = outputItems.Where(s => !(s.OutputType == OutputType.SimulationOutput));
+            var nonOutputItems = outputItems.Where(s => s.OutputType != OutputType.SimulationOutput);
 
             // Items without a simulation all fall into the single Guid.Empty group.
             var groupedItems = nonOutputItems.GroupBy(s => s.SimulationGuid);
