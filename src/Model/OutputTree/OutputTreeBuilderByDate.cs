@@ -51,21 +51,21 @@ namespace Garnetra.SmartClient.Business.Navigation.Model.OutputTree
             }
 
             // Build for parameter outputs
-            foreach (var child in outputItems.Where(s=>s.OutputType != OutputType.Simulation).GroupBy(s=>s.SimulationGuid))
+            foreach (var simulationChildren in outputItems.Where(s=>s.OutputType != OutputType.Simulation).GroupBy(s=>s.SimulationGuid))
             {
                 // Outputs with no simulation were already placed at top level.
-                if (child.Key == Guid.Empty) continue;
+                if (simulationChildren.Key == Guid.Empty) continue;
 
-                if (!simulationNodesDict.ContainsKey(child.Key))
+                if (!simulationNodesDict.ContainsKey(simulationChildren.Key))
                 {
                     // Each linked output needs its simulation in the same input, or it would have
                     // no place in the tree.
                     throw new ArgumentException("A matching SimulationOutput item is required for all OutputItems with SimulationGuid != Guid.Empty");
                 }
 
-                OutputNode simulationNode = simulationNodesDict[child.Key];
+                OutputNode simulationNode = simulationNodesDict[simulationChildren.Key];
 
-                _outputTreeBuilderHelper.FillNodeWithChildren(simulationNode, child);
+                _outputTreeBuilderHelper.FillNodeWithChildren(simulationNode, simulationChildren);
             }
 
             return outputNodes;

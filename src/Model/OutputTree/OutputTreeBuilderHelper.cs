@@ -11,7 +11,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Model.OutputTree
 {
     class OutputTreeBuilderHelper
     {
-        public void FillNodeWithChildren(OutputNode simulationNode, IEnumerable<IOutputItem> childs)
+        public void FillNodeWithChildren(OutputNode parentNode, IEnumerable<IOutputItem> childs)
         {
             var plotItems = new List<IOutputItem>();
             // Items are sorted by output type, so siblings of the same kind stay together.
@@ -27,7 +27,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Model.OutputTree
                     case OutputType.Spread:
                     case OutputType.Word:
                     case OutputType.Worksheet:
-                        simulationNode.AddChild(CreateNode(item));
+                        parentNode.AddChild(CreateNode(item));
                         break;
                     case OutputType.Plot:
                         // Plots are held back and added under a single Plots node after the other
@@ -40,7 +40,7 @@ namespace Garnetra.SmartClient.Business.Navigation.Model.OutputTree
             // Add plots
             if (plotItems.Any())
             {
-                simulationNode.AddChild(BuildPlotNodes(plotItems));
+                parentNode.AddChild(BuildPlotNodes(plotItems));
             }
         }
 

@@ -110,14 +110,14 @@ namespace Garnetra.SmartClient.Business.Navigation.Views.CalculationFluidInfoVie
                             WorkAreaServiceClient.Service.CurrentFluidCache.CurrentFluidNode.SetTemporaryCharFluid(null, false);
                             hadCharFluidTmp = true;
 
-                            var charFluidSettings = WorkAreaServiceClient.Service.CurrentCharacterizedFluid;
-                            if (charFluidSettings.Properties.PolarCompsModel == currentSettings.PolarCompsModel)
+                            var charFluidWithoutTemporary = WorkAreaServiceClient.Service.CurrentCharacterizedFluid;
+                            if (charFluidWithoutTemporary.Properties.PolarCompsModel == currentSettings.PolarCompsModel)
                             {
-                                currentCharacterizedFluid.Properties.PolarCompsModel = charFluidSettings.Properties.PolarCompsModel;
+                                currentCharacterizedFluid.Properties.PolarCompsModel = charFluidWithoutTemporary.Properties.PolarCompsModel;
                                 // If the underlying fluid already equals the temporary one once
                                 // the polar models are aligned, the temporary copy is discarded
                                 // instead of rebuilt.
-                                if (charFluidSettings.CompareTo(currentCharacterizedFluid) == 0)
+                                if (charFluidWithoutTemporary.CompareTo(currentCharacterizedFluid) == 0)
                                 {
                                     polarSetChange = false;
                                     currentCharacterizedFluid.Dispose();
